@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using Xamarin.Forms;
+
+namespace DralaTec.DataFramework
+{
+    /// <summary>
+    /// Base for objects that raise PropertyChanged so bound views refresh.
+    /// </summary>
+    public class NotifyPropertyChangedExtension : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged([CallerMemberName] string Property = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(Property));
+        }
+
+        /// <summary>
+        /// Returns false and raises nothing when the value is equal, so callers can react only to
+        /// real changes.
+        /// </summary>
+        protected virtual bool SetProperty<T>(ref T currentValue, T value, [CallerMemberName] string Property = "", Action onChanged = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(currentValue, value))
+            {
+                return false;
+            }
+
+            // The field is assigned and onChanged runs before the event, so handlers read the new
+            // value.
+            currentValue = value;
+            if(onChanged != null)
+            {
+                onChanged();
+            }
+
+            OnPropertyChanged(Property);
+            return true;
+        }
+    }
+
+    public class ViewModelBase : NotifyPropertyChangedExtension
+    {
+        protected string title;
+        public string Title
+        {
+            get => title;
+            set => SetProperty(ref title, value);
+        }
+
+        protected string currentTab;
+        public string CurrentTab
+        {
+            get => currentTab;
+            set => SetProperty(ref currentTab, value);
+        }
+
+        public string Icon { get; set; }
+
+        protected bool isBusy;
+        public bool IsBusy
+        {
+            get => isBusy;
+            set
+            {
+                // Only a real change updates the mirror; the equality check in SetProperty ends
+                // the mutual recursion with IsNotBusy.
+                if (SetProperty(ref isBusy, value))
+                {
+                    IsNotBusy = !isBusy;
+                }
+            }
+        }
+
+        protected bool isNotBusy;
+        public bool IsNotBusy
+        {
+            get => isNotBusy;
+            set
+            {
+                // IsBusy and IsNotBusy always stay opposite; setting either updates the other
+                // once.
+                if (SetProperty(ref isNotBusy, value))
+                {
+                    IsBusy = !isNotBusy;
+                }
+            }
+        }
+
+        protected Page page;
+
+        public ViewModelBase(Page page)
+        {
+            this.page = page;
+            // Fields are set directly so no events fire before binding; the parameterless
+            // constructor leaves both false.
+            isBusy = false;
+            isNotBusy = true;
+        }
+
+        public ViewModelBase()
+        {
+        }
+
+        protected Command backCommand;
+        /// <summary>
+        /// Created on first access and reused afterwards.
+        /// </summary>
+        public Command BackCommand => backCommand ?? (backCommand = new Command(ExecuteBackCommand));
+        public virtual void ExecuteBackCommand()
+        {
+            page.Navigation.PopModalAsync();
+        }
+
+        protected Command<string> setCurrentTabCommand;
+        public Command<string> SetCurrentTabCommand => setCurrentTabCommand ?? (setCurrentTabCommand = new Command<string>(ExecuteSetCurrentTabCommand));
+        public virtual void ExecuteSetCurrentTabCommand(string currentTab)
+        {
+            CurrentTab = currentTab;
+        }
+
+        public virtual void ClearNavigation()
+        {
+            if (page.Navigation != null)
+            {
+                // Pops are not awaited, so the loops rely on the stack counts dropping
+                // synchronously.
+                while (page.Navigation.ModalStack.Count > 0)
+                {
+                    page.Navigation.PopModalAsync();
+                }
+                // Keeps the root page of the navigation stack.
+                while (page.Navigation.NavigationStack.Count > 1)
+                {
+                    page.Navigation.PopAsync();
+                }
+            }
+        }
+
+        public virtual void CheckSessionExpiry(bool? isSessionValid, Page p)
+        {
+            // A null session state counts as expired.
+            if (!isSessionValid.GetValueOrDefault())
+            {
+                Device.BeginInvokeOnMainThread(async () => {
+                    await page.DisplayAlert("Session Expired!", "Please log in again.", null, "Ok");
+                    ClearNavigation();
+                    Application.Current.MainPage = p;
+                    return;
+                });
+                // Runs before the queued alert is shown, since BeginInvokeOnMainThread only queues
+                // the work.
+                IsBusy = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DralaTec.Enums
+{
+    /// <summary>
+    /// Unlike the role codes in AdminSystem, this one has no prefix.
+    /// </summary>
+    public class RoleCode
+    {
+        public const string WorkSupervisor = "WORKSUPERVISOR";
+    }
+}

@@ -1,0 +1,18 @@
+using DralaTec.Extensions;
+using DralaTec.DataFramework;
+using DralaTec.Common;
+using Newtonsoft.Json;
+using SQLite;
+
+namespace DralaTec.Models
+{
+    /// <summary>
+    /// A record type with no fields of its own; everything comes from the base class.
+    /// </summary>
+    public class OMVendor : OMPersistentObject
+    {
+        public OMVendor()
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+
+namespace DralaTec.UIComponents
+{
+    /// <summary>
+    /// At present this only shows a fixed placeholder label.
+    /// </summary>
+    public class RoundedRectangleView : ContentView
+    {
+        public RoundedRectangleView()
+        {
+            Content = new StackLayout
+            {
+                Children = {
+                     new Label { Text = "Welcome to Xamarin.Forms!" }
+                }
+            };
+        }
+    }
+}

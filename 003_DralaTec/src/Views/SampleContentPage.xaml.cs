@@ -1,0 +1,21 @@
+using DralaTec.DataFramework;
+using DralaTec.UIComponents;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DralaTec.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SampleContentPage : BaseContentPage
+    {
+        /// <summary>
+        /// Sample page that only loads its compiled XAML; it has no view model or behaviour of its
+        /// own.
+        /// </summary>
+        public SampleContentPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
