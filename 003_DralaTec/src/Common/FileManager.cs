@@ -16,7 +16,7 @@ namespace DralaTec.Common
         /// Both directories sit under the personal documents folder; these fields are not readonly
         /// and can be reassigned.
         /// </summary>
-        public static string CacheDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "caches");
+        public static string CacheDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "caches") + System.IO.Path.DirectorySeparatorChar;
         public static string LogDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "logs");
     }
 }

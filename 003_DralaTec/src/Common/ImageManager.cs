@@ -25,7 +25,7 @@ namespace DralaTec.Common
         /// Photo helpers: permission checks, capture or pick, then resize into the documents
         /// folder.
         /// </summary>
-        public static string AppImageDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "images");
+        public static string AppImageDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "images") + System.IO.Path.DirectorySeparatorChar;
         /// <summary>
         /// File names carry DateTime.Now.Ticks, so two photos in the same tick would share a name.
         /// </summary>
@@ -70,7 +70,7 @@ namespace DralaTec.Common
             var documentDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             // The resized copy goes into the documents folder, not AppImageDirectory.
             var resizedFilePath = string.Format("{0}/{1}", documentDirectory, fileName);
-            var isResized = Instance.CreateResizedImage(result.Path, resizedFilePath);
+            var isResized = Instance.CreateResizedImage(result.Path, resizedFilePath, false);
 
             if (isResized)
             {
@@ -121,7 +121,7 @@ namespace DralaTec.Common
             {
                 return;
             }
-            var isResized = Instance.CreateResizedImage(result.Path, resizedFilePath);
+            var isResized = Instance.CreateResizedImage(result.Path, resizedFilePath, false);
             if (isResized)
             {
                 File.Delete(result.Path);
