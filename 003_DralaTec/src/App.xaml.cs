@@ -39,7 +39,7 @@ namespace DralaTec
             // Only a stored user triggers an extension call; without one the login page is shown.
             if (AppSession.Userdata != null)
             {
-                string sessionKey = AppSession.Userdata.SessionKey;
+                var sessionKey = AppSession.Userdata.SessionKey;
                 AppSession.UpdateSessionData();
                 sessionUpdated = OnlineService.Instance.ExtendSession(AppSession.Userdata.SessionKey);
             }

@@ -1,5 +1,4 @@
 using DralaTec.Models;
-using DralaTec.Services;
 using System;
 using System.Collections.Generic;
 

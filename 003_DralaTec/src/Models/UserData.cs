@@ -1,6 +1,4 @@
 using System;
-using DralaTec.DataFramework.Classes;
-using DralaTec.DataFramework.Models;
 using Newtonsoft.Json;
 using SQLite;
 

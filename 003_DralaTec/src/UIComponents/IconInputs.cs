@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using FFImageLoading.Svg.Forms;
-using Plugin.Media.Abstractions;
 using Xamarin.Forms;
 
 namespace DralaTec.UIComponents

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using DralaTec.Common;
 using DralaTec.DataFramework;
 using DralaTec.Models;
-using DralaTec.Tools;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
 

@@ -59,9 +59,9 @@ namespace DralaTec.ViewModels
                     if (p != null && p.ApprovalHierarchyLevels != null)
                     {
                         var approvalHierarchyLevels = new List<OMApprovalHierarchyLevel>();
-                        // FreeForm offers every level of the process; LevelByLevel offers only the
+                        // SelectAll offers every level of the process; LevelByLevel offers only the
                         // first level, and a process with no levels gives an empty list.
-                        if (CustomApprovalUserSelectionMethod == CustomApprovalHierarchyLevelSelectionMethod.FreeForm)
+                        if (CustomApprovalUserSelectionMethod == CustomApprovalHierarchyLevelSelectionMethod.SelectAll)
                             approvalHierarchyLevels.AddRange(p.ApprovalHierarchyLevels);
                         else if (CustomApprovalUserSelectionMethod == CustomApprovalHierarchyLevelSelectionMethod.LevelByLevel && p.ApprovalHierarchyLevels.Count > 0)
                         {

@@ -363,7 +363,7 @@ namespace DralaTec.ViewModels
                         Case.NotifyPropertyChanged("Location");
                         Case.Latitude = latitude;
                         Case.Longitude = longitude;
-                    }, "OCase", deactivateCurrentSelection: false, isSender: true, allowCurrentPosition: true));
+                    }, "OCase", selectLogical: false, selectPhysical: true, suggestionEnabled: true));
 
                 IsBusy = false;
             });
@@ -409,7 +409,7 @@ namespace DralaTec.ViewModels
                         // location selector.
                         Case.LocationID = Case.Equipment?.LocationID;
                         Case.NotifyPropertyChanged("Location");
-                    }, "OCase", deactivateCurrentSelection: false, isSender: true));
+                    }, "OCase", selectLogical: false, selectPhysical: true));
 
                 IsBusy = false;
             });

@@ -169,8 +169,8 @@ namespace DralaTec.ViewModels
             },
                                                          currentState,
                                                          LastRefreshDateTime,
-                                                         numOfDays: null,
-                                                         isOld: false,
+                                                         limit: null,
+                                                         loadToOlder: false,
                                                          keyword: Keyword);
 
             // IsBusy is also cleared here after the await, so it is reset even if the callback is
@@ -197,7 +197,7 @@ namespace DralaTec.ViewModels
             IsLoading = true;
 
                 // Loading older pages passes the oldest loaded CreatedDateTime as the cutoff with
-                // isOld true, so each page starts below what is already listed; on an empty list
+                // loadToOlder true, so each page starts below what is already listed; on an empty list
                 // the cutoff is null.
                 await CaseManager.Instance.DownloadCaseInbox(() =>
                 {
@@ -208,7 +208,7 @@ namespace DralaTec.ViewModels
                         IsLoading = false;
                     });
 
-                }, currentState, Cases?.Min(x => x.CreatedDateTime), NumOfCasesToLoad, isOld: true, keyword: Keyword);
+                }, currentState, Cases?.Min(x => x.CreatedDateTime), NumOfCasesToLoad, loadToOlder: true, keyword: Keyword);
                 
                 IsLoading = false;
         }

@@ -1,7 +1,6 @@
 using DralaTec.Common;
 using DralaTec.Configs;
 using DralaTec.DataFramework;
-using DralaTec.DataServices;
 using DralaTec.Models;
 using DralaTec.Resources;
 using DralaTec.Views;
@@ -182,7 +181,7 @@ namespace DralaTec.ViewModels
                 var res = (orgCaseStr == currCaseStr) ? true : await page.DisplayAlert(DisplayableResources.Confirm_Close, DisplayableResources.Unsaved_Changes_Discarded, DisplayableResources.Yes, DisplayableResources.No);
                 if (res)
                 {
-                    await Navigation.PopModalAsync();
+                    await page.Navigation.PopModalAsync();
                 }
             }
         }
@@ -380,7 +379,7 @@ namespace DralaTec.ViewModels
                 IsBusy = true;
                 if (showViewAttachmentPage != false)
                 {
-                    await Navigation.PushModalAsync(new AttachmentDetailPage(Case.Attachments, attachment));
+                    await page.Navigation.PushModalAsync(new AttachmentDetailPage(Case.Attachments, attachment));
                 }
                 else
                 {
@@ -415,7 +414,7 @@ namespace DralaTec.ViewModels
             {
                 // The selector filters and groups locations by LocationType.InternalCode; the
                 // callback writes the chosen ID and coordinates back onto the case.
-                await Navigation.PushModalAsync(new LocationSelectorPage("Location", Case.Location, new LocationHierarchyPopulator(
+                await page.Navigation.PushModalAsync(new LocationSelectorPage("Location", Case.Location, new LocationHierarchyPopulator(
                     (loc => loc?.LocationType?.InternalCode != "Campus"),
                     (loc => loc?.LocationType?.InternalCode != null),
                     (loc => new List<string>() { "Leasable Unit", "Zone" }),
@@ -502,7 +501,7 @@ namespace DralaTec.ViewModels
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await page.DisplayAlert(DisplayableResources.Success, msg.ToString(), DisplayableResources.Ok);
-                    await Navigation.PopModalAsync();
+                    await page.Navigation.PopModalAsync();
                 });
             }
             else if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -530,7 +529,7 @@ namespace DralaTec.ViewModels
                 {
                     // Other failures expect an error body with a Message field to show to the
                     // user.
-                    var respObj = JsonConvert.DeserializeAnonymousType<ApiErrorWrapper<string>>(responseContent, new ApiErrorWrapper<string>(""));
+                    var respObj = JsonConvert.DeserializeAnonymousType(responseContent, new { Message = "" });
                     await page.DisplayAlert(Errors.Error, respObj.Message, DisplayableResources.Ok);
                     IsBusy = false;
                 });

@@ -75,7 +75,7 @@ namespace DralaTec.ViewModels
             try
             {
                 OnlineService onlineService = OnlineService.Instance;
-                ApplicationCommon applicationCommon = ApplicationCommon.Instance;
+                var applicationCommon = ApplicationCommon.Instance;
 
                 // The update check runs before logon; when an update is required, no logon is
                 // attempted.

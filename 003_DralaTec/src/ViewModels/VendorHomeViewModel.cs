@@ -20,7 +20,7 @@ namespace DralaTec.ViewModels
         {
             Title = DisplayableResources.Module_Home;
 
-            HasWorkAccess = AppSession.User?.HasAccess("OWork") ?? false;
+            HasWorkAccess = AppSession.User?.HasAccess("OWork", null) ?? false;
 
             // Unlike the access check above, this assumes a signed-in user.
             Username = AppSession.User.ObjectName;

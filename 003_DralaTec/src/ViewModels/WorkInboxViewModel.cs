@@ -134,7 +134,7 @@ namespace DralaTec.ViewModels
 					OnPropertyChanged(nameof(Works));
 					IsBusy = false;
 				});
-			}, state: currentState, since: LastRefreshDateTime, keyword: Keyword);
+			}, currentState: currentState, dateTimeSince: LastRefreshDateTime, keyword: Keyword);
 
 			IsBusy = false;
 		}
@@ -168,7 +168,7 @@ namespace DralaTec.ViewModels
 					IsLoading = false;
 				});
 
-			}, state: currentState, since: WorkManager.Instance.Works?.Min(x => x.CreatedDateTime), top: this.NumOfWorksToLoad, incremental: true, keyword: Keyword);
+			}, currentState: currentState, dateTimeSince: WorkManager.Instance.Works?.Min(x => x.CreatedDateTime), limit: this.NumOfWorksToLoad, loadToOlder: true, keyword: Keyword);
 			IsLoading = false;
 		}
 

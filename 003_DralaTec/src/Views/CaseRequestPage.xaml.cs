@@ -5,13 +5,9 @@ using DralaTec.UIComponents;
 using DralaTec.ViewModels;
 
 using DralaTec.Models;
-using FFImageLoading.Svg.Forms;
 
 
 
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
-using FFImageLoading.Forms;
 
 
 namespace DralaTec.Views
@@ -25,6 +21,27 @@ namespace DralaTec.Views
         public CaseRequestPage(OMCase _case)
         {
             InitializeComponent();
+
+            imageListView.ItemTemplate = new DataTemplate(() =>
+            {
+                var image = new ImageCircle.Forms.Plugin.Abstractions.CircleImage()
+                {
+                    BorderThickness = 0.1f,
+                    BorderColor = Color.DimGray,
+                    Aspect = Aspect.AspectFill,
+                    StyleId = "image",
+                    Margin = 2,
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    HorizontalOptions = LayoutOptions.CenterAndExpand,
+                    HeightRequest = 50,
+                };
+
+                image.SetBinding(Image.SourceProperty, new Binding("TempImagePath"));
+                // Width is bound to the image's own rendered Height, so with HeightRequest 50 the
+                // thumbnail stays square and the circle is not squashed into an oval.
+                image.SetBinding(ImageCircle.Forms.Plugin.Abstractions.CircleImage.WidthRequestProperty, new Binding("Height", source: image));
+                return image;
+            });
             BindingContext = caseRequestViewModel = new CaseRequestViewModel(this, _case);
 
             DLToolkit.Forms.Controls.FlowListView.Init();

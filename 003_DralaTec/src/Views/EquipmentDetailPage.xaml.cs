@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using DralaTec.Models;
 using DralaTec.UIComponents;
 using DralaTec.ViewModels;
-using DralaTec.Services;
 
 namespace DralaTec.Views
 {

@@ -2,10 +2,8 @@ using System.Collections;
 using DralaTec.Common;
 using DralaTec.UIComponents;
 using DralaTec.ViewModels;
-using DralaTec.WebService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DralaTec.Models.Identity;
 
 namespace DralaTec.Views
 {

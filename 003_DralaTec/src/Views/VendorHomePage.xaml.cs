@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using DralaTec.ViewModels;
 using DralaTec.Common;
 using DralaTec.UIComponents;
