@@ -1,10 +1,8 @@
-using Xamarin.Forms;
 using System.Net;
 using System;
 using System.Threading.Tasks;
 using DralaTec.Views;
 using System.Linq;
-using Xamarin.Forms.Xaml;
 using DralaTec.Models;
 using DralaTec.Configs;
 using System.Net.Security;

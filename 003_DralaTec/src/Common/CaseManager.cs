@@ -1,5 +1,4 @@
 using System;
-using DralaTec.Interfaces;
 using DralaTec.Models;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;

@@ -9,7 +9,6 @@ using DralaTec.Configs;
 using DralaTec.Models;
 using Newtonsoft.Json;
 using SQLite;
-using Xamarin.Forms;
 
 namespace DralaTec.Common
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DralaTec.Extensions;
 using DralaTec.Models;
-using Xamarin.Forms;
 
 namespace DralaTec.Common
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
-using Xamarin.Forms;
-using static DralaTec.Common.PageManager;
 
 namespace DralaTec.Common
 {

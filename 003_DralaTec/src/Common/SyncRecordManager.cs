@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Xamarin.Essentials;
 using DralaTec.Configs;
 using System.Net.Http;
 

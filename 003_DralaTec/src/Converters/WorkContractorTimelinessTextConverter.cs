@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using DralaTec.Resources;
 using Xamarin.Forms;
 
 namespace DralaTec.Converters

@@ -1,7 +1,6 @@
 using DralaTec.Common;
 using System;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace DralaTec.Models
 {

@@ -1,5 +1,3 @@
-using DralaTec.Attributes;
-using Newtonsoft.Json;
 
 namespace DralaTec.Models
 {

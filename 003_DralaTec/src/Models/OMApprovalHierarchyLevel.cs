@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using DralaTec.Common;
-using DralaTec.Resources;
-using SQLite;
-using Newtonsoft.Json;
 
 namespace DralaTec.Models
 {

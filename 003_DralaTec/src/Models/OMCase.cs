@@ -1,4 +1,3 @@
-using DralaTec.Common;
 using DralaTec.Enums;
 using Newtonsoft.Json;
 using SQLite;

@@ -1,5 +1,4 @@
 using DralaTec.Common;
-using DralaTec.DataFramework;
 using Newtonsoft.Json;
 using SQLite;
 using System;

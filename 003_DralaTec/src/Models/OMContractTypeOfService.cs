@@ -1,4 +1,3 @@
-using DralaTec.Common;
 using System;
 
 namespace DralaTec.Models

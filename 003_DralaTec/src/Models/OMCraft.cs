@@ -1,5 +1,4 @@
 using System;
-using DralaTec.DataFramework;
 namespace DralaTec.Models
 {
     /// <summary>

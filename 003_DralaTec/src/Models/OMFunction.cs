@@ -1,6 +1,3 @@
-using DralaTec.DataFramework;
-using Newtonsoft.Json;
-using SQLite;
 
 namespace DralaTec.Models
 {

@@ -1,6 +1,3 @@
-using DralaTec;
-using Newtonsoft.Json;
-using SQLite;
 using System;
 
 namespace DralaTec.Models

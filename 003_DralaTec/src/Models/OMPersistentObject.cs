@@ -4,7 +4,6 @@ using SQLite;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace DralaTec.Models
 {

@@ -1,4 +1,3 @@
-using DralaTec;
 using System;
 
 namespace DralaTec.Models

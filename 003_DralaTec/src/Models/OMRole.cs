@@ -1,4 +1,3 @@
-using DralaTec.DataFramework;
 using DralaTec.Common;
 using Newtonsoft.Json;
 using SQLite;

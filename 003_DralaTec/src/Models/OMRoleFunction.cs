@@ -1,5 +1,4 @@
 using System;
-using DralaTec.DataFramework;
 using Newtonsoft.Json;
 using SQLite;
 

@@ -1,4 +1,3 @@
-using DralaTec.Common;
 using SQLite;
 using System;
 using System.Collections.Generic;

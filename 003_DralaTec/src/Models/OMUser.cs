@@ -1,11 +1,7 @@
 using System;
 using DralaTec.Extensions;
 using System.Linq;
-using DralaTec.DataFramework;
-using DralaTec.Common;
 using System.Collections.Generic;
-using Newtonsoft.Json;
-using SQLite;
 
 namespace DralaTec.Models
 {

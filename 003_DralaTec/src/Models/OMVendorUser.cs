@@ -1,8 +1,3 @@
-using DralaTec.Extensions;
-using DralaTec.DataFramework;
-using DralaTec.Common;
-using Newtonsoft.Json;
-using SQLite;
 
 namespace DralaTec.Models
 {

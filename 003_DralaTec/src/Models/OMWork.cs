@@ -1,4 +1,3 @@
-using DralaTec;
 using DralaTec.Extensions;
 using Newtonsoft.Json;
 using SQLite;

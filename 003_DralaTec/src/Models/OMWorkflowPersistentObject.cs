@@ -1,4 +1,3 @@
-using DralaTec.Common;
 
 namespace DralaTec.Models
 {

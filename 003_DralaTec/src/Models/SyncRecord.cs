@@ -1,7 +1,5 @@
 using System;
 using DralaTec.DataFramework;
-using DralaTec.Common;
-using Newtonsoft.Json;
 using SQLite;
 
 namespace DralaTec.Models

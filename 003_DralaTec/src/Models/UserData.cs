@@ -1,6 +1,4 @@
 using System;
-using Newtonsoft.Json;
-using SQLite;
 
 namespace DralaTec.Models
 {

@@ -1,4 +1,3 @@
-using System;
 
 namespace DralaTec.UIComponents
 {

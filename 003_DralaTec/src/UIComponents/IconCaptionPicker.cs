@@ -1,4 +1,3 @@
-using System.Reflection;
 using Xamarin.Forms;
 
 namespace DralaTec.UIComponents

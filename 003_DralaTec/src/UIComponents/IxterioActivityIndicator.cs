@@ -1,9 +1,4 @@
-using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using System.Xml.Serialization;
-using DralaTec.Common;
-using DralaTec.DataFramework;
-using DralaTec.Models;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
 

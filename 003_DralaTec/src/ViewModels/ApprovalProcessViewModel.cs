@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using DralaTec.Common;
 using DralaTec.DataFramework;
 using DralaTec.Models;
 using DralaTec.Resources;

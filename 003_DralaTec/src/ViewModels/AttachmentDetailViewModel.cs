@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Runtime.CompilerServices;
 using DralaTec.DataFramework;
 using DralaTec.Models;
 using DralaTec.Resources;

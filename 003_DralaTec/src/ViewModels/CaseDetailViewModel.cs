@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using System.Net.Http;
 using Newtonsoft.Json;
 using DralaTec.Common;
-using System.Net.Http.Headers;
 using DralaTec.Configs;
 using DralaTec.Views;
 using DralaTec.Enums;

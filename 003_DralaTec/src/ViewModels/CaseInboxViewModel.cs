@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 
 using DralaTec.Common;
@@ -10,10 +9,8 @@ using DralaTec.Models;
 using DralaTec.Resources;
 using DralaTec.Views;
 
-using Newtonsoft.Json;
 
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace DralaTec.ViewModels
 {

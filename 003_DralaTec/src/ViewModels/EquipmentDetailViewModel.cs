@@ -1,10 +1,6 @@
 using DralaTec.DataFramework;
 using DralaTec.Models;
-using DralaTec.Resources;
 using Xamarin.Forms;
-using DralaTec.Common;
-using Xamarin.Essentials;
-using DralaTec.Views;
 
 namespace DralaTec.ViewModels
 {

@@ -5,7 +5,6 @@ using DralaTec.Models;
 using DralaTec.Resources;
 using Xamarin.Forms;
 using DralaTec.Common;
-using Xamarin.Essentials;
 using DralaTec.Views;
 
 namespace DralaTec.ViewModels

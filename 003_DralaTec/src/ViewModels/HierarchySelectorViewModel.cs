@@ -1,8 +1,6 @@
 using DralaTec.DataFramework;
 using DralaTec.Interfaces;
 using DralaTec.Models;
-using DralaTec.Resources;
-using DralaTec.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DralaTec.Common;
 using DralaTec.DataFramework;
 using DralaTec.Models;
-using DralaTec.Resources;
 using Xamarin.Forms;
 
 namespace DralaTec.ViewModels

@@ -1,5 +1,4 @@
 using DralaTec.DataFramework;
-using DralaTec.Models;
 using Xamarin.Forms;
 
 namespace DralaTec.ViewModels

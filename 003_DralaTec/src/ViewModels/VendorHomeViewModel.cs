@@ -9,7 +9,6 @@ using DralaTec.Models;
 using DralaTec.Resources;
 using DralaTec.Views;
 using Xamarin.Forms;
-using static DralaTec.Common.OnlineService;
 
 namespace DralaTec.ViewModels
 {

@@ -1,6 +1,5 @@
 using DralaTec.ViewModels;
 using System.Collections.ObjectModel;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DralaTec.Views

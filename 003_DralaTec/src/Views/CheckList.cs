@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DralaTec.Converters;
 using DralaTec.Models;
 using DralaTec.UIComponents;
 using Xamarin.Forms;
-using Dna = DralaTec.DataFramework;
 
 namespace DralaTec.Views
 {

@@ -2,7 +2,6 @@ using DralaTec.Converters;
 using DralaTec.Models;
 using DralaTec.UIComponents;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace DralaTec.Views
 {

@@ -1,5 +1,3 @@
-using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DralaTec.Models;
 using DralaTec.UIComponents;

@@ -1,9 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Essentials;
 
-using DralaTec.Common;
-using DralaTec.Converters;
 using DralaTec.Models;
 using DralaTec.UIComponents;
 using DralaTec.ViewModels;

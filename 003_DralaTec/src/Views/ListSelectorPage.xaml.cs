@@ -1,6 +1,4 @@
 using System.Collections;
-using DralaTec.Common;
-using DralaTec.UIComponents;
 using DralaTec.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

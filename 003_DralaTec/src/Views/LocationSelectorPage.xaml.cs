@@ -1,6 +1,5 @@
 using DralaTec.Common;
 using System;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DralaTec.ViewModels;
 using DralaTec.Models;

@@ -1,6 +1,5 @@
 using DralaTec.ViewModels;
 using DralaTec.UIComponents;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DralaTec.Views

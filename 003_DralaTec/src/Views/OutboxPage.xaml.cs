@@ -1,6 +1,5 @@
 using DralaTec.UIComponents;
 using DralaTec.ViewModels;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DralaTec.Views

@@ -1,7 +1,4 @@
-using DralaTec.DataFramework;
 using DralaTec.UIComponents;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DralaTec.Views

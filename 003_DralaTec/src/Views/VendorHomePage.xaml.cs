@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DralaTec.ViewModels;
-using DralaTec.Common;
 using DralaTec.UIComponents;
-using DralaTec.Models;
 
 namespace DralaTec.Views
 {

@@ -1,6 +1,4 @@
-using DralaTec.Common;
 using DralaTec.ViewModels;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DralaTec.Views
