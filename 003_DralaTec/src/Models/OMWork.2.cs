@@ -1,3 +1,5 @@
+using DralaTec.Attributes;
+using Newtonsoft.Json;
 
 namespace DralaTec.Models
 {
