@@ -3,6 +3,8 @@ using DralaTec.Interfaces;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DralaTec.Droid.Implementations.AndroidApplicationCommon))]
+
 namespace DralaTec.Droid.Implementations
 {
     public class AndroidApplicationCommon : IApplicationCommon

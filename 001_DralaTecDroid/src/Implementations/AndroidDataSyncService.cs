@@ -6,6 +6,8 @@ using DralaTec.Interfaces;
 using System.Threading.Tasks;
 using Java.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DralaTec.Droid.Implementations.AndroidDataSyncService))]
+
 namespace DralaTec.Droid.Implementations
 {
     /// <summary>
@@ -42,6 +44,13 @@ namespace DralaTec.Droid.Implementations
         {
             binder = new DataSyncServiceBinder(this);
             return binder;
+        }
+
+        public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
+        {
+            // Each alarm tick starts the service, and each start runs one sync.
+            DoWork();
+            return StartCommandResult.NotSticky;
         }
 
         public void StartDataSyncService(Context context)

@@ -3,6 +3,8 @@ using DralaTec.Common;
 using DralaTec.Interfaces;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DralaTec.Droid.Implementations.AndroidGPS))]
+
 namespace DralaTec.Droid.Implementations
 {
     /// <summary>

@@ -6,6 +6,8 @@ using Android.Telephony;
 using DralaTec.Droid;
 using DralaTec.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DralaTec.Droid.Implementations.AndroidHardware))]
+
 namespace DralaTec.Droid.Implementations
 {
     public class AndroidHardware : IHardwareManager

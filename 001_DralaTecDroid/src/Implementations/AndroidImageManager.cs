@@ -6,6 +6,8 @@ using Android.Media;
 using DralaTec.Interfaces;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DralaTec.Droid.Implementations.AndroidImageManager))]
+
 namespace DralaTec.Droid.Implementations
 {
     public class AndroidImageManager : IImageManager

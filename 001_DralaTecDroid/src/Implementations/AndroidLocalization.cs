@@ -5,6 +5,8 @@ using DralaTec.Helpers;
 using DralaTec.Interfaces;
 using Java.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DralaTec.Droid.Implementations.AndroidLocalization))]
+
 namespace DralaTec.Droid.Implementations
 {
     public class AndroidLocalization : ILocalization

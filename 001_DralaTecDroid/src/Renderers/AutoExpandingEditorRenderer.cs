@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DralaTec.UIComponents.AutoExpandingEditor), typeof(DralaTec.Droid.Renderers.AutoExpandingEditorRenderer))]
+
 namespace DralaTec.Droid.Renderers
 {
     public class AutoExpandingEditorRenderer : EditorRenderer

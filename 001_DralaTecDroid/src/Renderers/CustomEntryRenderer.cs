@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(DralaTec.Droid.Renderers.CustomEntryRenderer))]
+
 namespace DralaTec.Droid.Renderers
 {
     public class CustomEntryRenderer : EntryRenderer

@@ -3,6 +3,8 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DralaTec.UIComponents.DescriptionLabel), typeof(DralaTec.Droid.Renderers.DescriptionLabelRenderer))]
+
 namespace DralaTec.Droid.Renderers
 {
     public class DescriptionLabelRenderer : LabelRenderer

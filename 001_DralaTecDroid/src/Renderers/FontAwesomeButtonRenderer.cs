@@ -4,6 +4,8 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DralaTec.UIComponents.FontAwesomeButton), typeof(DralaTec.Droid.Renderers.FontAwesomeButtonRenderer))]
+
 namespace DralaTec.Droid.Renderers
 {
     public class FontAwesomeButtonRenderer : ButtonRenderer

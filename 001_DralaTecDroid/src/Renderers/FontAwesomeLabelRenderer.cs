@@ -4,6 +4,8 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DralaTec.UIComponents.FontAwesomeLabel), typeof(DralaTec.Droid.Renderers.FontAwesomeLabelRenderer))]
+
 namespace DralaTec.Droid.Renderers
 {
     public class FontAwesomeLabelRenderer : LabelRenderer

@@ -1,10 +1,11 @@
 using Android.Content;
 using Android.Content.Res;
 using Android.Widget;
-using DralaTec.Controls;
 using DralaTec.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.NavigationPage), typeof(DralaTec.Droid.Renderers.FontAwesomeToolbarItemRenderer))]
 
 namespace DralaTec.Droid.Renderers
 {
