@@ -23,6 +23,9 @@ namespace DralaTec.Views
         public VendorWorkDetailPage(OMWork work)
         {
             InitializeComponent();
+            // The gallery builds its items from this template, so it is set before the binding
+            // context brings the attachments.
+            attachmentGallery.ItemTemplate = new DataTemplate(CreateAttachmentImage);
             BindingContext = vendorWorkDetailViewModel = new VendorWorkDetailViewModel(this, work);
         }
 

@@ -20,6 +20,9 @@ namespace DralaTec.Views
         public WorkDetailPage(OMWork work)
         {
             InitializeComponent();
+            // The gallery builds its items from this template, so it is set before the binding
+            // context brings the attachments.
+            attachmentGallery.ItemTemplate = CreateAttachmentImageTemplate();
             // Kept in a field so the back-button handler can reach the view model.
             BindingContext = workDetailViewModel = new WorkDetailViewModel(this, work);
         }
