@@ -116,7 +116,13 @@ namespace DralaTec.WebApi
                 app.MapPost($"/api/{kind}/{{action}}", async (HttpContext context, string action) =>
                     Json(store.Submit(isWork, action, await ReadObject(context), Session(context))));
             }
-            app.MapPost("/api/Work/ApprovalProcesses", async (HttpContext context) => Json(store.ApprovalProcesses(await ReadObject(context))));
+            app.MapPost("/api/Work/ApprovalProcesses", async (HttpContext context) =>
+            {
+                // A block body: an expression-bodied async lambda on HttpContext alone would be taken
+                // as a RequestDelegate and its result dropped.
+                var work = await ReadObject(context);
+                return Json(store.ApprovalProcesses(work));
+            });
             app.MapGet("/vendorapi/Work", (HttpContext context) =>
                 Json(new JsonArray(store.List(true, Session(context), null, null, null, -1, true).Select(i => (JsonNode)i).ToArray())));
 
