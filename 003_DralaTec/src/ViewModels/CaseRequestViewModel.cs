@@ -1,6 +1,7 @@
 using DralaTec.Common;
 using DralaTec.Configs;
 using DralaTec.DataFramework;
+using DralaTec.Extensions;
 using DralaTec.Models;
 using DralaTec.Resources;
 using DralaTec.Views;
@@ -30,6 +31,11 @@ namespace DralaTec.ViewModels
             {
 
             };
+            // The workflow buttons follow CaseDetailViewModel's rules; a new request is at "Start", so
+            // only SubmitToHelpdesk applies.
+            SaveApplicable = Case.CurrentActivityName.Is("PendingHelpdesk", "PendingRating");
+            SubmitToHelpdeskApplicable = Case.CurrentActivityName.Is("Start");
+            CloseApplicable = Case.CurrentActivityName.Is("PendingHelpdesk");
             UpdateTitle();
         }
         #endregion
