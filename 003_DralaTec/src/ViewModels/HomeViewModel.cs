@@ -41,6 +41,10 @@ namespace DralaTec.ViewModels
         public Command OpenWorkModuleCommand => openWorkModuleCommand ?? (openWorkModuleCommand = new Command(moduleName => ExecuteOpenWorkModuleCommand(moduleName.ToString())));
         Command openCaseModuleCommand;
         public Command OpenCaseModuleCommand => openCaseModuleCommand ??(openCaseModuleCommand = new Command(moduleName => ExecuteOpenCaseModuleCommand(moduleName.ToString())));
+        Command openEquipmentModuleCommand;
+        public Command OpenEquipmentModuleCommand => openEquipmentModuleCommand ?? (openEquipmentModuleCommand = new Command(() => ExecuteOpenEquipmentModuleCommand()));
+        Command openOutboxModuleCommand;
+        public Command OpenOutboxModuleCommand => openOutboxModuleCommand ?? (openOutboxModuleCommand = new Command(() => ExecuteOpenOutboxModuleCommand()));
         Command retrieveStatesCommand;
         public Command RetrieveStatesCommand => retrieveStatesCommand ?? (retrieveStatesCommand = new Command(() => ExecuteRetrieveStatesCommand()));
 
@@ -88,6 +92,16 @@ namespace DralaTec.ViewModels
             (page as MasterDetailPage).Detail = new NavigationPage(new CaseInboxPage(moduleName));
             (page as MasterDetailPage).IsPresented = false;
         }
+        public void ExecuteOpenEquipmentModuleCommand()
+        {
+            (page as MasterDetailPage).Detail = new NavigationPage(new EquipmentInboxPage());
+            (page as MasterDetailPage).IsPresented = false;
+        }
+        public void ExecuteOpenOutboxModuleCommand()
+        {
+            (page as MasterDetailPage).Detail = new NavigationPage(new OutboxPage());
+            (page as MasterDetailPage).IsPresented = false;
+        }
         public void ExecuteRetrieveStatesCommand()
         {
             RetrieveWorkStates();
@@ -108,8 +122,8 @@ namespace DralaTec.ViewModels
                     // never empty.
                     _list.Add(new
                     {
-                        Key = "All",
-                        Val = ""
+                        State = "All",
+                        Count = ""
                     });
                     WorkCountDataTable = await OnlineService.Instance.GetWorkCounts();
                     // Checked after the call so an expired session sends the user to login.
@@ -118,8 +132,8 @@ namespace DralaTec.ViewModels
                     {
                         var deleteMe = new
                         {
-                            Key = dtRow[0],
-                            Val = dtRow[1]
+                            State = dtRow[0],
+                            Count = dtRow[1]
                         };
                         _list.Add(deleteMe);
                     }
@@ -147,8 +161,8 @@ namespace DralaTec.ViewModels
                     var _list = new List<object>();
                     _list.Add(new
                     {
-                        Key = "All",
-                        Val = ""
+                        State = "All",
+                        Count = ""
                     });
                     CaseCountDataTable = await OnlineService.Instance.GetCaseCounts();
                     CheckSessionExpiry(OnlineService.Instance.IsAuthorized, new LoginPage());
@@ -183,8 +197,8 @@ namespace DralaTec.ViewModels
                             }
                         }).Select(x => new
                         {
-                            Key = x.Key,
-                            Val = x.Value
+                            State = x.Key,
+                            Count = x.Value
                         }));
 
                     CaseCounts = _list;

@@ -107,13 +107,13 @@ namespace DralaTec.ViewModels
                 try
                 {
                     List<object> _list = new List<object>();
-                    // The "All" entry is always first and carries empty ids, which matches the
-                    // empty filter passed to the inbox.
+                    // The "All" entry is always first and has no count; its state "All" opens the
+                    // inbox with the empty filter.
                     var b = new
                     {
+                        TranslatedState = "All",
                         State = "All",
-                        StateActionTypeIds = "",
-                        WorkflowInstanceTypeIds = "",
+                        Count = "",
                     };
                     _list.Add(b);
 
@@ -153,13 +153,13 @@ namespace DralaTec.ViewModels
 
                     foreach (string s in workCounts.Keys)
                     {
-                        // The joined ids go to StateActionTypeIds and the summed count goes to
-                        // WorkflowInstanceTypeIds; bindings read these property names.
+                        // The localized name is shown, the joined state keys filter the inbox
+                        // and the summed count is shown beside it; bindings read these names.
                         var t = new
                         {
-                            State = s,
-                            StateActionTypeIds = workCounts[s].Keys.First(),
-                            WorkflowInstanceTypeIds = workCounts[s].Values?.First()
+                            TranslatedState = s,
+                            State = workCounts[s].Keys.First(),
+                            Count = workCounts[s].Values?.First()
                         };
                         _list.Add(t);
                     }
