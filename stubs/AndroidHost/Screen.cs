@@ -45,13 +45,14 @@ namespace AndroidHost
         readonly List<(ListView list, Cell cell)> rows = new List<(ListView, Cell)>();
         List<(ListView list, Cell cell)> rowsShown = new List<(ListView, Cell)>();
         string header = "";
+        readonly int intentsAtLaunch;
         int intentsSeen;
 
-        Screen(Activity activity, Looper looper)
+        Screen(Activity activity, Looper looper, int intentsBefore)
         {
             Activity = activity;
             this.looper = looper;
-            intentsSeen = ActivityManager.StartedIntents.Count;
+            intentsAtLaunch = intentsSeen = intentsBefore;
         }
 
         /// <summary>The running launcher activity.</summary>
@@ -71,6 +72,7 @@ namespace AndroidHost
 
             var type = FindLauncherActivity();
             var instrumentation = new Instrumentation();
+            int intentsBefore = ActivityManager.StartedIntents.Count;
             Activity activity = null;
             Exception failure = null;
             looper.Run(() =>
@@ -89,7 +91,7 @@ namespace AndroidHost
             });
             if (failure != null)
                 throw new InvalidOperationException("The app did not start: " + failure.Message, failure);
-            var screen = new Screen(activity, looper);
+            var screen = new Screen(activity, looper, intentsBefore);
             screen.Settle();
             return screen;
         }
@@ -139,7 +141,7 @@ namespace AndroidHost
         public IReadOnlyList<PopupManager.Popup> Popups => PopupManager.Shown;
 
         /// <summary>The addresses the app handed to the system to open (e.g. an update download).</summary>
-        public IReadOnlyList<string> OpenedUrls => ActivityManager.StartedIntents.Select(i => i.DataString).Where(s => s != null).ToList();
+        public IReadOnlyList<string> OpenedUrls => ActivityManager.StartedIntents.Skip(intentsAtLaunch).Select(i => i.DataString).Where(s => s != null).ToList();
 
         /// <summary>The page the user looks at: the top modal or main page, through its containers.</summary>
         public Page CurrentPage
@@ -515,7 +517,7 @@ namespace AndroidHost
                 if (!interactiveOnly)
                 {
                     var text = LabelText(label);
-                    if (text.Length > 0) Add("text", text, label);
+                    if (text.Length > 0 && !IsIcon(text)) Add("text", text, label);
                 }
                 return;
             }
@@ -569,14 +571,25 @@ namespace AndroidHost
             var text = string.Join(" | ", CellTexts(cell));
             if (text.Length == 0) text = "(row " + (index + 1) + ")";
             Action tap = null;
-            if (cell.IsEnabled && list.IsEnabled)
+            // A tap gesture on the row's own view takes the touch, so the list never sees it.
+            var own = (cell as ViewCell)?.View.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            if (own?.Count > 0)
+            {
+                var view = ((ViewCell)cell).View;
+                if (view.IsEnabled)
+                    tap = () => { foreach (var t in own) t.SendTapped(view); };
+            }
+            else if (cell.IsEnabled && list.IsEnabled)
                 tap = group < 0 ? (Action)(() => list.NotifyRowTapped(index, cell)) : () => list.NotifyRowTapped(group, index, cell);
-            Add("row", cell.IsEnabled ? text : text + " (disabled)", cell, tap);
+            Add("row", tap != null ? text : text + " (disabled)", cell, tap);
             switch (cell)
             {
                 case ViewCell vc:
-                    foreach (var child in new[] { vc.View })
-                        Walk(child, true);
+                    if (own?.Count > 0)
+                        foreach (var child in Children(vc.View))
+                            Walk(child, true);
+                    else
+                        Walk(vc.View, true);
                     break;
                 case EntryCell ec:
                     Add("entry", ec.Text?.Length > 0 ? "\"" + ec.Text + "\"" : "(" + Clean(ec.Placeholder) + ")", ec, null, s => { ec.Text = s; ec.SendCompleted(); });
@@ -634,6 +647,8 @@ namespace AndroidHost
                     Collect(c);
             }
             Collect(e);
+            if (texts.Any(t => !IsIcon(t)))
+                texts.RemoveAll(IsIcon);
             return texts;
         }
 
@@ -735,22 +750,24 @@ namespace AndroidHost
             return Clean(text);
         }
 
+        static bool IsIcon(string text) => text.StartsWith("(icon");
+
         /// <summary>
         /// The text in one line. Icon-font glyphs (private-use characters) show as nothing, or as
-        /// "(icon)" when they are all there is.
+        /// "(icon XXXX)" with their code points when they are all there is.
         /// </summary>
         static string Clean(string text)
         {
             if (string.IsNullOrEmpty(text)) return "";
             var sb = new StringBuilder(text.Length);
-            bool icon = false;
+            var icons = new List<string>();
             foreach (var ch in text)
             {
-                if (ch >= '\uE000' && ch <= '\uF8FF') { icon = true; continue; }
+                if (ch >= '\uE000' && ch <= '\uF8FF') { icons.Add(((int)ch).ToString("x4")); continue; }
                 sb.Append(ch);
             }
             var clean = Regex.Replace(sb.ToString(), @"\s+", " ").Trim();
-            return clean.Length == 0 && icon ? "(icon)" : clean;
+            return clean.Length == 0 && icons.Count > 0 ? "(icon " + string.Join(" ", icons) + ")" : clean;
         }
 
         /// <summary>One thing on the screen.</summary>

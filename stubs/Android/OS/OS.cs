@@ -83,11 +83,10 @@ namespace Android.OS
         readonly List<Message> queue = new List<Message>();
         readonly List<Func<bool>> idleHandlers = new List<Func<bool>>();
         readonly Stopwatch clock = Stopwatch.StartNew();
-        readonly MainThreadSynchronizationContext context;
         readonly List<Exception> uncaught = new List<Exception>();
+        MainThreadSynchronizationContext context;
         long seq;
         bool idleDone;
-        int outstanding;
         volatile Thread thread;
 
         Looper()
@@ -99,7 +98,8 @@ namespace Android.OS
 
         /// <summary>
         /// Makes the calling thread the main thread. A later call (a new start of the app in the
-        /// same process, as tests do) moves the main thread to the caller and drops queued work.
+        /// same process, as tests do) moves the main thread to the caller and starts afresh: queued
+        /// work, idle handlers and the count of running operations are dropped.
         /// </summary>
         public static void PrepareMainLooper()
         {
@@ -109,9 +109,10 @@ namespace Android.OS
             lock (looper.gate)
             {
                 looper.queue.Clear();
+                looper.idleHandlers.Clear();
                 looper.thread = Thread.CurrentThread;
                 looper.idleDone = false;
-                looper.outstanding = 0;
+                looper.context = new MainThreadSynchronizationContext(looper);
             }
         }
 
@@ -128,7 +129,7 @@ namespace Android.OS
         /// Asynchronous operations (async void methods) started on the main thread that have not
         /// finished yet.
         /// </summary>
-        public int OutstandingOperations => Volatile.Read(ref outstanding);
+        public int OutstandingOperations => context.Outstanding;
 
         /// <summary>Exceptions that escaped a message; on a device each would have ended the app.</summary>
         public IReadOnlyList<Exception> UncaughtExceptions
@@ -175,10 +176,6 @@ namespace Android.OS
         {
             lock (gate) idleHandlers.Add(handler);
         }
-
-        internal void OperationStarted() => Interlocked.Increment(ref outstanding);
-
-        internal void OperationCompleted() => Interlocked.Decrement(ref outstanding);
 
         /// <summary>Runs an action on the calling (main) thread inside the main thread's context.</summary>
         public void Run(Action action)
@@ -283,6 +280,7 @@ namespace Android.OS
         sealed class MainThreadSynchronizationContext : System.Threading.SynchronizationContext
         {
             readonly Looper looper;
+            int outstanding;
 
             public MainThreadSynchronizationContext(Looper looper)
             {
@@ -312,9 +310,11 @@ namespace Android.OS
                 }
             }
 
-            public override void OperationStarted() => looper.OperationStarted();
+            public int Outstanding => Volatile.Read(ref outstanding);
 
-            public override void OperationCompleted() => looper.OperationCompleted();
+            public override void OperationStarted() => Interlocked.Increment(ref outstanding);
+
+            public override void OperationCompleted() => Interlocked.Decrement(ref outstanding);
 
             public override System.Threading.SynchronizationContext CreateCopy() => this;
         }
