@@ -391,6 +391,8 @@ namespace AndroidHost
                     if (flyout.IsPresented)
                     {
                         WalkPage(flyout.Flyout);
+                        // A tap beside the open drawer closes it.
+                        Add("menu", "close the side menu", flyout, () => flyout.IsPresented = false);
                     }
                     else
                     {
