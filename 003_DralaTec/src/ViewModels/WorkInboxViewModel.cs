@@ -133,7 +133,7 @@ namespace DralaTec.ViewModels
 					OnPropertyChanged(nameof(Works));
 					IsBusy = false;
 				});
-			}, currentState: currentState, dateTimeSince: LastRefreshDateTime, keyword: Keyword);
+			}, currentState: currentState, dateTimeSince: LastRefreshDateTime, loadToOlder: false, keyword: Keyword);
 
 			IsBusy = false;
 		}
