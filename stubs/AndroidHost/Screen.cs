@@ -103,7 +103,8 @@ namespace AndroidHost
             {
                 if (!ReferencesAndroid(file)) continue;
                 Assembly asm;
-                try { asm = AssemblyLoadContext.Default.LoadFromAssemblyName(AssemblyName.GetAssemblyName(file)); }
+                // In the load context the host itself runs in (a test may give each start of the app its own).
+                try { asm = AssemblyLoadContext.GetLoadContext(typeof(Screen).Assembly).LoadFromAssemblyName(AssemblyName.GetAssemblyName(file)); }
                 catch (Exception) { continue; }
                 Type[] types;
                 try { types = asm.GetTypes(); }
