@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Threading;
 using Android.Content;
 using Android.Content.PM;
@@ -198,7 +199,7 @@ namespace Android.App
 
         static Type FindService(string action)
         {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var asm in AssemblyLoadContext.GetLoadContext(typeof(Service).Assembly).Assemblies)
             {
                 if (asm.IsDynamic || !asm.GetReferencedAssemblies().Any(n => n.Name == "Mono.Android"))
                     continue;

@@ -169,7 +169,7 @@ namespace Android.Content.PM
         static string FindManifest()
         {
             var folders = new List<string> { AppContext.BaseDirectory };
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(PackageManager).Assembly).Assemblies)
             {
                 if (!asm.IsDynamic && !string.IsNullOrEmpty(asm.Location))
                     folders.Add(Path.GetDirectoryName(asm.Location));

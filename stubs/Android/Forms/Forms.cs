@@ -5,7 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
@@ -82,7 +84,8 @@ namespace Xamarin.Forms
 
         public Ticker CreateTicker() => new LooperTicker(Looper.MainLooper);
 
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        /// <summary>The assemblies loaded in the app's process (this stand-in's load context).</summary>
+        public Assembly[] GetAssemblies() => AssemblyLoadContext.GetLoadContext(typeof(AndroidPlatformServices).Assembly).Assemblies.ToArray();
 
         public string GetHash(string input) => GetMD5Hash(input);
 
