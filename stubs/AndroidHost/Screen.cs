@@ -662,7 +662,7 @@ namespace AndroidHost
             if (!string.IsNullOrEmpty(input.Text))
                 shown = "\"" + (input is Entry entry && entry.IsPassword ? new string('*', input.Text.Length) : input.Text) + "\"";
             else
-                shown = "(" + Clean(input.Placeholder) + ")";
+                shown = "(" + (Clean(input.Placeholder).Length > 0 ? Clean(input.Placeholder) : "empty") + ")";
             if (!input.IsEnabled || input.IsReadOnly)
             {
                 Add(kind, shown + (input.IsEnabled ? " (read-only)" : " (disabled)"), input);
