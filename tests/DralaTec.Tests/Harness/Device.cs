@@ -54,14 +54,21 @@ namespace DralaTec.Tests.Harness
             }
         }
 
-        /// <summary>The user leaves the app (it pauses and saves its properties), and its process ends.</summary>
+        /// <summary>
+        /// The user leaves the app (it pauses and saves its properties), and its process ends.
+        /// Fails the test if an exception escaped the app's main thread meanwhile (on a device it
+        /// would have ended the app).
+        /// </summary>
         public void Stop()
         {
             if (screen == null) return;
             screen.Quit();
+            var errors = Errors;
             screen = null;
             reflectionScope.Dispose();
             process = null;
+            if (errors.Count > 0)
+                throw new XunitException("The app crashed:\n" + string.Join("\n", errors));
         }
 
         /// <summary>The screen as the host's text screen shows it: title, numbered items, open dialogs.</summary>
@@ -76,11 +83,46 @@ namespace DralaTec.Tests.Harness
                 throw new XunitException($"The screen did not show \"{text}\" within {seconds} s:\n{Screen}");
         }
 
+        /// <summary>Keeps the app (its main thread) running until the condition holds; fails the test after the timeout.</summary>
+        public void RunUntil(Func<bool> condition, string what, int seconds = 30)
+        {
+            var main = MainLooper;
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.Elapsed > TimeSpan.FromSeconds(seconds))
+                    throw new XunitException($"Not within {seconds} s: {what}\n{Screen}");
+                main.RunOnce(TimeSpan.FromMilliseconds(100));
+            }
+        }
+
+        /// <summary>Keeps the app running for that long.</summary>
+        public void Run(int seconds)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            RunUntil(() => DateTime.UtcNow >= until, "", seconds + 5);
+        }
+
+        /// <summary>A file in the app's private data folder (where it keeps its database), or null.</summary>
+        public string ReadDataFile(string name)
+        {
+            var path = Path.Combine(Home, ".config", name);
+            return File.Exists(path) ? File.ReadAllText(path) : null;
+        }
+
         /// <summary>Keeps the app running until the main thread is quiet.</summary>
         public void Settle() => screen.Settle();
 
         /// <summary>Taps the first tappable item (button, row, tappable label) whose text contains this.</summary>
         public void Tap(string text) => screen.Tap(text);
+
+        /// <summary>Taps the n-th (1-based) tappable item whose text is exactly this.</summary>
+        public void TapNth(string text, int n)
+        {
+            var found = Items.Where(i => i.Text == text && i.Kind != "text").ToList();
+            if (found.Count < n) throw new XunitException($"There is no tappable \"{text}\" {n} on the screen:\n{Screen}");
+            screen.Tap(found[n - 1].Number);
+        }
 
         /// <summary>Types into the first entry, editor or search bar whose text or placeholder contains the label.</summary>
         public void Type(string label, string text) => screen.Type(label, text);
@@ -121,7 +163,7 @@ namespace DralaTec.Tests.Harness
         /// <summary>Pulls a list down to refresh it: the n-th (1-based) pull-to-refresh list on the screen.</summary>
         public void PullToRefresh(int n = 1)
         {
-            dynamic list = Elements().Where(e => e.GetType().Name == "ListView" && (bool)e.IsPullToRefreshEnabled).Distinct().ElementAt(n - 1);
+            dynamic list = Elements().Where(e => e.GetType().Name == "ListView" && (bool)e.IsPullToRefreshEnabled).ElementAt(n - 1);
             OnMainThread(() => list.BeginRefresh());
             Settle();
         }
@@ -151,21 +193,34 @@ namespace DralaTec.Tests.Harness
             return result;
         }
 
+        /// <summary>The page on top and every element in it.</summary>
         IEnumerable<dynamic> Elements()
         {
-            foreach (var item in screen.Items)
+            var stack = new Stack<object>();
+            stack.Push((object)screen.CurrentPage);
+            while (stack.Count > 0)
             {
-                dynamic e = item.Element;
-                for (; e != null; e = e.Parent)
-                    yield return e;
+                var e = stack.Pop();
+                if (e == null) continue;
+                yield return e;
+                var controller = e.GetType().GetInterface("Xamarin.Forms.IElementController");
+                foreach (var child in ((IEnumerable<object>)controller.GetProperty("LogicalChildren").GetValue(e)).Reverse())
+                    stack.Push(child);
             }
         }
 
+        dynamic MainLooper => process.Assemblies.First(a => a.GetName().Name == "Mono.Android").GetType("Android.OS.Looper").GetProperty("MainLooper").GetValue(null);
+
+        /// <summary>Runs the action on the app's main thread; what it throws is thrown here.</summary>
         void OnMainThread(Action action)
         {
-            var looper = process.Assemblies.First(a => a.GetName().Name == "Mono.Android").GetType("Android.OS.Looper");
-            dynamic main = looper.GetProperty("MainLooper").GetValue(null);
-            main.Run(action);
+            Exception error = null;
+            MainLooper.Run((Action)(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e is TargetInvocationException t ? t.InnerException : e; }
+            }));
+            if (error != null) throw error;
         }
 
         public void Dispose()
