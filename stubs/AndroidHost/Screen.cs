@@ -70,6 +70,9 @@ namespace AndroidHost
             if (!string.IsNullOrEmpty(webApiUrl))
                 DralaTec.Configs.AppConfig.WebAPIUrl = webApiUrl.EndsWith("/") ? webApiUrl : webApiUrl + "/";
 
+            // The app's files folder (its documents folder) exists on a device before the app runs.
+            Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments, System.Environment.SpecialFolderOption.DoNotVerify));
+
             var type = FindLauncherActivity();
             var instrumentation = new Instrumentation();
             int intentsBefore = ActivityManager.StartedIntents.Count;
