@@ -68,8 +68,7 @@ namespace DralaTec.ViewModels
             IsBusy = true;
             await Task.Run(() =>
             {
-                // The cast gives null for a non-generic sequence, and Where would then throw.
-                var items = OriginalItems as IEnumerable<object>;
+                var items = OriginalItems.Cast<object>();
                 items = items.Where(obj =>
                 {
                     try
