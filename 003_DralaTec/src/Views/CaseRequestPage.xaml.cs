@@ -40,6 +40,10 @@ namespace DralaTec.Views
                 // Width is bound to the image's own rendered Height, so with HeightRequest 50 the
                 // thumbnail stays square and the circle is not squashed into an oval.
                 image.SetBinding(ImageCircle.Forms.Plugin.Abstractions.CircleImage.WidthRequestProperty, new Binding("Height", source: image));
+                var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ViewAttachmentCommand", source: this));
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+                image.GestureRecognizers.Add(tap);
                 return image;
             });
             BindingContext = caseRequestViewModel = new CaseRequestViewModel(this, _case);
