@@ -453,6 +453,14 @@ namespace AndroidHost
 
         static IEnumerable<Element> Children(Element e) => ((IElementController)e).LogicalChildren.ToList();
 
+        /// <summary>A view takes touches only while it and every layout around it are enabled: a disabled layout keeps them from its children.</summary>
+        static bool Enabled(VisualElement view)
+        {
+            for (Element e = view; e != null; e = e.Parent)
+                if (e is VisualElement v && !v.IsEnabled) return false;
+            return true;
+        }
+
         void Walk(Element e, bool interactiveOnly)
         {
             if (e == null) return;
@@ -468,7 +476,7 @@ namespace AndroidHost
                 case Button button:
                     var text = Clean(button.UpdateFormsText(button.Text, button.TextTransform));
                     if (text.Length == 0) text = "(" + button.GetType().Name + ")";
-                    if (button.IsEnabled)
+                    if (Enabled(button))
                         Add("button", text, button, () => Click(button));
                     else
                         Add("button", text + " (disabled)", button);
@@ -485,10 +493,10 @@ namespace AndroidHost
                         s => WithFocus(time, () => time.Time = TimeSpan.Parse(s, CultureInfo.CurrentCulture)));
                     return;
                 case Switch toggle:
-                    Add("switch", toggle.IsToggled ? "on" : "off", toggle, toggle.IsEnabled ? () => toggle.IsToggled = !toggle.IsToggled : (Action)null);
+                    Add("switch", toggle.IsToggled ? "on" : "off", toggle, Enabled(toggle) ? () => toggle.IsToggled = !toggle.IsToggled : (Action)null);
                     return;
                 case CheckBox check:
-                    Add("check", check.IsChecked ? "checked" : "unchecked", check, check.IsEnabled ? () => check.IsChecked = !check.IsChecked : (Action)null);
+                    Add("check", check.IsChecked ? "checked" : "unchecked", check, Enabled(check) ? () => check.IsChecked = !check.IsChecked : (Action)null);
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning) Add("busy", "working...", indicator);
@@ -511,7 +519,7 @@ namespace AndroidHost
                 {
                     var text = string.Join(" | ", TextsUnder(view));
                     if (text.Length == 0) text = "(" + view.GetType().Name + ")";
-                    if (view.IsEnabled)
+                    if (Enabled(view))
                         Add("tap", text, view, () => { foreach (var t in taps) t.SendTapped(view); });
                     else
                         Add("tap", text + " (disabled)", view);
@@ -582,10 +590,10 @@ namespace AndroidHost
             if (own?.Count > 0)
             {
                 var view = ((ViewCell)cell).View;
-                if (view.IsEnabled)
+                if (Enabled(view))
                     tap = () => { foreach (var t in own) t.SendTapped(view); };
             }
-            else if (cell.IsEnabled && list.IsEnabled)
+            else if (cell.IsEnabled && Enabled(list))
                 tap = group < 0 ? (Action)(() => list.NotifyRowTapped(index, cell)) : () => list.NotifyRowTapped(group, index, cell);
             Add("row", tap != null ? text : text + " (disabled)", cell, tap);
             switch (cell)
@@ -666,9 +674,9 @@ namespace AndroidHost
                 shown = "\"" + (input is Entry entry && entry.IsPassword ? new string('*', input.Text.Length) : input.Text) + "\"";
             else
                 shown = "(" + (Clean(input.Placeholder).Length > 0 ? Clean(input.Placeholder) : "empty") + ")";
-            if (!input.IsEnabled || input.IsReadOnly)
+            if (!Enabled(input) || input.IsReadOnly)
             {
-                Add(kind, shown + (input.IsEnabled ? " (read-only)" : " (disabled)"), input);
+                Add(kind, shown + (Enabled(input) ? " (read-only)" : " (disabled)"), input);
                 return;
             }
             Add(kind, shown, input, null, s => TypeInto(input, s));
@@ -680,7 +688,7 @@ namespace AndroidHost
             var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < options.Count ? options[picker.SelectedIndex] : null;
             var title = Clean(picker.Title);
             var text = (title.Length > 0 ? title + ": " : "") + (selected ?? "(none)") + "   options: " + string.Join(" | ", options);
-            if (!picker.IsEnabled)
+            if (!Enabled(picker))
             {
                 Add("picker", text + " (disabled)", picker);
                 return;
