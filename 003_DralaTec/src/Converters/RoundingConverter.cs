@@ -31,14 +31,14 @@ namespace DralaTec.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var data = (string)value;
-            if (data != null)
+            if (!string.IsNullOrEmpty(data))
             {
                 // Throws on text that does not parse under the current culture.
                 return decimal.Parse(data);
             }
 
-            // Null input comes back as an empty string rather than a number.
-            return string.Empty;
+            // Null or empty input (a cleared field) comes back as no number.
+            return null;
         }
     }
 }

@@ -170,6 +170,8 @@ namespace DralaTec.Tests.Jobs
                 Pick(phone, "Is Costing Required?", "Yes");
                 Pick(phone, "Contract |", "Acme Facilities Pte Ltd - Term Maintenance Contract");
                 Pick(phone, "WBS |", "WBS-FM-0001");
+                phone.TypeInto("entry", 5, "");
+                phone.WaitFor("Cost Estimate (S$) | * | 0");
                 phone.TypeInto("entry", 5, "1234.567");
                 phone.WaitFor("\"1234.57\"");
                 phone.TapNth("Submit for Approval", 1);
