@@ -246,7 +246,7 @@ namespace DralaTec.Tests.Jobs
         }
 
         [Fact]
-        public void StaffAcceptsAndRatesAWorkCancelsAnotherAndIsAskedToRefreshAStaleOne()
+        public void StaffAcceptsAndRatesCancelsCompletesWithoutRatingAndIsAskedToRefreshAStaleWork()
         {
             using (var server = new WebApi())
             using (var phone = new Device())
@@ -278,6 +278,22 @@ namespace DralaTec.Tests.Jobs
                 phone.WaitFor("Your Work is submitted successfully.");
                 phone.Answer("OK");
                 phone.WaitFor("WO-000001 | Cancelled");
+
+                phone.Tap("WO-000005");
+                phone.WaitFor("== WorkDetailPage ==");
+                phone.TapNth("Now", 1);
+                phone.TapNth("Now", 2);
+                phone.TypeInto("editor", 2, "Socket burnt");
+                Pick(phone, "Actual Type Of Work", "Corrective Work (CW)");
+                Pick(phone, "Actual Type Of Service", "Electrical");
+                phone.TypeInto("editor", 3, "Overload");
+                phone.TypeInto("editor", 4, "Socket replaced");
+                phone.TapNth("Now", 3);
+                phone.TapNth("Now", 4);
+                phone.TapNth("Complete without rating", 1);
+                phone.WaitFor("Your Work is submitted successfully.");
+                phone.Answer("OK");
+                phone.WaitFor("WO-000005 | Close");
                 var accepted = server.Get("supervisor", "api/Work/c0000000-0000-0000-0000-000000000003");
                 Assert.Equal("Close", (string)accepted["CurrentActivityName"]);
                 Assert.Equal(4, (int)accepted["ContractorQualityOfWork"]);
