@@ -59,6 +59,13 @@ namespace DralaTec.Common
             // Assigning through the property means a null result becomes an empty list on the next
             // read, while the field checked below stays null.
             DownloadedWorks = await OnlineService.Instance.GetWorks(currentState, dateTimeSince, limit, loadToOlder, keyword);
+            // Newer works already listed are removed first so they are not duplicated, as the
+            // case inbox does.
+            if (!loadToOlder && downloadedWorks != null)
+            {
+                foreach (var item in downloadedWorks.Where(d => Works.Any(w => w.ObjectID == d.ObjectID)).ToList())
+                    RemoveWorkByID(item.ObjectID);
+            }
             if (downloadedWorks != null && downloadedWorks.Count() > 0)
             {
                 foreach (var item in downloadedWorks)

@@ -31,6 +31,14 @@ namespace DralaTec.Tests.Jobs
                 phone.PullToRefresh();
                 phone.WaitFor("Broken window, Block C");
                 Assert.StartsWith("WO-000018", phone.Rows[0]);
+                // A listed work changed meanwhile comes on top in place of its old row.
+                var changed = server.Get("supervisor", "api/Work/c0000000-0000-0000-0000-000000000001").AsObject();
+                changed["WorkDescription"] = "No power, level 3 corridor";
+                server.Post("supervisor", "api/Work/Save", changed);
+                phone.PullToRefresh();
+                phone.WaitFor("No power, level 3 corridor");
+                Assert.Single(phone.Rows, r => r.StartsWith("WO-000001 "));
+                Assert.Equal(18, phone.Rows.Count);
 
                 phone.TypeInto("search", 1, "Carpark");
                 phone.WaitFor("WO-000016");
