@@ -270,7 +270,8 @@ namespace DralaTec.Tests.Jobs
                 phone.Answer("Refresh");
                 phone.WaitFor("Unsaved changes will be discarded.");
                 phone.Answer("Yes");
-                phone.RunUntil(() => phone.Rows.Count(r => r.StartsWith("WO-000001")) == 2, "the inbox lists the work as saved by the other user");
+                phone.RunUntil(() => phone.Rows.FirstOrDefault()?.StartsWith("WO-000001") == true, "the inbox lists the work as saved by the other user on top");
+                Assert.Single(phone.Rows, r => r.StartsWith("WO-000001"));
 
                 phone.Tap("WO-000001");
                 phone.WaitFor("== WorkDetailPage ==");
