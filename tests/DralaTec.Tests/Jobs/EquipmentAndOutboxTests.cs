@@ -70,8 +70,8 @@ namespace DralaTec.Tests.Jobs
                 server.Offline = false;
                 phone.PullToRefresh();
                 phone.RunUntil(() => DescriptionOnServer(server, id) == "Isolator replaced, awaiting acceptance", "the record reaches the server");
-                phone.PullToRefresh();
-                phone.WaitFor("WO-000003 | OMWork | Successful");
+                // The list is read before the upload ends (DoWork returns at once), so the user pulls again.
+                phone.RunUntil(() => { phone.PullToRefresh(); return phone.Screen.Contains("WO-000003 | OMWork | Successful"); }, "a pull shows the record as Successful");
             }
         }
 
