@@ -96,7 +96,7 @@ namespace DralaTec.Tests.Jobs
                 phone.RunUntil(() => DescriptionOnServer(server, id) == "AHU-01 fan belt replaced", "the sync alarm posts the record", 20);
                 phone.Tap("open the side menu");
                 phone.Tap("Outbox");
-                phone.WaitFor("WO-000002 | OMWork | Successful");
+                phone.RunUntil(() => { phone.PullToRefresh(); return phone.Screen.Contains("WO-000002 | OMWork | Successful"); }, "the outbox shows the record as Successful");
             }
         }
 
