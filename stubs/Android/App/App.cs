@@ -197,8 +197,12 @@ namespace Android.App
             });
         }
 
+        // The service type found for each action; the alarm starts the same service every interval.
+        static readonly Dictionary<string, Type> serviceByAction = new Dictionary<string, Type>();
+
         static Type FindService(string action)
         {
+            if (serviceByAction.TryGetValue(action, out var known)) return known;
             foreach (var asm in AssemblyLoadContext.GetLoadContext(typeof(Service).Assembly).Assemblies)
             {
                 if (asm.IsDynamic || !asm.GetReferencedAssemblies().Any(n => n.Name == "Mono.Android"))
@@ -211,7 +215,7 @@ namespace Android.App
                     if (t.IsAbstract || !typeof(Service).IsAssignableFrom(t)) continue;
                     foreach (IntentFilterAttribute f in t.GetCustomAttributes(typeof(IntentFilterAttribute), false))
                         if (f.Actions != null && f.Actions.Contains(action))
-                            return t;
+                            return serviceByAction[action] = t;
                 }
             }
             return null;

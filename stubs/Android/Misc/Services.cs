@@ -132,8 +132,6 @@ namespace Android.Locations
 
         internal static readonly LocationManager Instance = new LocationManager();
 
-        readonly List<(string provider, ILocationListener listener)> listeners = new List<(string, ILocationListener)>();
-
         LocationManager()
         {
         }
@@ -141,7 +139,6 @@ namespace Android.Locations
         public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
         {
             if (listener == null) throw new ArgumentNullException(nameof(listener));
-            lock (listeners) listeners.Add((provider, listener));
             var looper = Android.OS.Looper.MainLooper;
             if (looper != null)
                 new Android.OS.Handler(looper).Post(() => listener.OnProviderDisabled(provider));
@@ -149,7 +146,6 @@ namespace Android.Locations
 
         public void RemoveUpdates(ILocationListener listener)
         {
-            lock (listeners) listeners.RemoveAll(l => l.listener == listener);
         }
     }
 }
@@ -185,8 +181,11 @@ namespace Android.Provider
             /// </summary>
             public static string GetString(ContentResolver resolver, string name)
             {
-                if (name != AndroidId)
-                    return null;
+                return name == AndroidId ? androidId.Value : null;
+            }
+
+            static readonly Lazy<string> androidId = new Lazy<string>(() =>
+            {
                 var seed = System.Environment.MachineName + "/" + System.Environment.UserName;
                 try { seed = System.IO.File.ReadAllText("/etc/machine-id").Trim() + "/" + System.Environment.UserName; }
                 catch (Exception) { }
@@ -195,7 +194,7 @@ namespace Android.Provider
                     var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(seed));
                     return BitConverter.ToString(hash, 0, 8).Replace("-", "").ToLowerInvariant();
                 }
-            }
+            });
         }
     }
 }

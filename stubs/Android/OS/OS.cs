@@ -91,7 +91,6 @@ namespace Android.OS
 
         Looper()
         {
-            context = new MainThreadSynchronizationContext(this);
         }
 
         public static Looper MainLooper => mainLooper;
