@@ -11,7 +11,7 @@ namespace DralaTec.ViewModels
 {
     public class EquipmentInboxViewModel : ViewModelBase
     {
-        private ObservableCollection<OMEquipment> equipments;
+        private ObservableCollection<OMEquipment> equipments = new ObservableCollection<OMEquipment>();
         public ObservableCollection<OMEquipment> Equipments { get { return equipments; } set { SetProperty(ref equipments, value); } }
 
         private OMEquipment selectedEquipment;
@@ -33,7 +33,7 @@ namespace DralaTec.ViewModels
                     {
                         // Uses the captured value, because selectedEquipment may already have been
                         // reset by the time this runs.
-                        page.Navigation.PushAsync(new EquipmentDetailPage(value));
+                        page.Navigation.PushModalAsync(new EquipmentDetailPage(value));
                         SelectedEquipment = null;
                         IsBusy = false;
                     });
@@ -51,7 +51,7 @@ namespace DralaTec.ViewModels
         private void ExecuteSearchEquipmentCommand(string keyword)
         {
             // Only the Clear call depends on this check; the search below always runs, even for an
-            // empty keyword.
+            // empty keyword. Equipments starts empty, so the first search can clear it too.
             if (string.IsNullOrEmpty(keyword))
                 Equipments.Clear();
                 // A search already in progress makes this call return without queuing a second

@@ -57,6 +57,7 @@ namespace DralaTec.ViewModels
                 // Sync is stopped before the login page replaces the main page, so no background
                 // sync runs once the user has logged out.
                 DataSyncService.Instance.StopDataSyncService();
+                AppSession.ResetData();
                 Application.Current.MainPage = new LoginPage();
             }
         }

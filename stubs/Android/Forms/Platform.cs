@@ -59,7 +59,7 @@ namespace Xamarin.Forms.Platform.Android
             application?.SendSleep();
         }
 
-        /// <summary>The page on top gets the back key first; if it does not use it the activity finishes.</summary>
+        /// <summary>The page on top gets the back key first; if neither it nor a modal pop uses it the activity finishes.</summary>
         public override void OnBackPressed()
         {
             if (PopupManager.CancelTop())
@@ -157,7 +157,16 @@ namespace Xamarin.Forms.Platform.Android
             return gone.Count + come.Count > 0;
         }
 
-        public bool SendBackButtonPressed() => TopPage?.SendBackButtonPressed() ?? false;
+        /// <summary>The top page gets the back key; a modal page that does not use it is popped.</summary>
+        public bool SendBackButtonPressed()
+        {
+            if (TopPage?.SendBackButtonPressed() ?? false)
+                return true;
+            if (application.NavigationProxy.ModalStack.Count == 0)
+                return false;
+            application.NavigationProxy.PopModalAsync();
+            return true;
+        }
     }
 
     /// <summary>

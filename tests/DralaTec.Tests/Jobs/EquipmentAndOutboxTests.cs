@@ -24,6 +24,8 @@ namespace DralaTec.Tests.Jobs
                 phone.WaitFor("Work: All");
                 phone.Tap("open the side menu");
                 phone.Tap("Equipment");
+                phone.TypeInto("search", 1, "");
+                phone.WaitFor("Pump-01");
                 phone.TypeInto("search", 1, "AHU");
                 phone.WaitFor("AHU-01 | EQ-002");
                 Assert.Single(phone.Rows);
@@ -35,6 +37,13 @@ namespace DralaTec.Tests.Jobs
                 phone.WaitFor("EquipmentDetailPage");
                 Assert.Contains("EQ-003", phone.Screen);
                 Assert.Contains("Drala Facilities Estate > North Campus", phone.Screen);
+                phone.Tap("(icon f053)");
+                phone.WaitFor("EquipmentInboxPage");
+                Assert.Single(phone.Rows);
+                phone.Tap("Pump-01");
+                phone.WaitFor("EquipmentDetailPage");
+                phone.Back();
+                phone.WaitFor("EquipmentInboxPage");
             }
         }
 

@@ -60,6 +60,10 @@ namespace DralaTec.Tests.Jobs
                 phone.Tap("Log out");
                 phone.Answer("Yes");
                 phone.WaitFor("== LoginPage ==");
+
+                phone.Stop();
+                phone.Start(server.Url);
+                phone.WaitFor("== LoginPage ==");
             }
         }
     }
