@@ -567,6 +567,9 @@ namespace AndroidHost
             WalkHeaderFooter(list.Footer);
             if (list.IsRefreshing)
                 Add("busy", "refreshing...", list);
+            // Pulling the list down, as the finger does where pull to refresh is on.
+            else if (list.IsPullToRefreshEnabled && Enabled(list))
+                Add("pull", "to refresh", list, () => ((IListViewController)list).SendRefreshing());
         }
 
         void WalkHeaderFooter(object content)
@@ -799,7 +802,7 @@ namespace AndroidHost
             /// <summary>1-based, as Tap and Type count.</summary>
             public int Number { get; internal set; }
 
-            /// <summary>text, entry, editor, search, button, tap, row, picker, date, time, switch, check, busy, progress, tab, swipe, menu or toolbar.</summary>
+            /// <summary>text, entry, editor, search, button, tap, row, pull, picker, date, time, switch, check, busy, progress, tab, swipe, menu or toolbar.</summary>
             public string Kind { get; }
 
             public string Text { get; }

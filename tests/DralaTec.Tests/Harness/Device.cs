@@ -160,13 +160,8 @@ namespace DralaTec.Tests.Harness
         /// <summary>The texts of the list rows on the screen.</summary>
         public IReadOnlyList<string> Rows => Items.Where(i => i.Kind == "row").Select(i => i.Text).ToList();
 
-        /// <summary>Pulls a list down to refresh it: the n-th (1-based) pull-to-refresh list on the screen.</summary>
-        public void PullToRefresh(int n = 1)
-        {
-            dynamic list = Elements().Where(e => e.GetType().Name == "ListView" && (bool)e.IsPullToRefreshEnabled).ElementAt(n - 1);
-            OnMainThread(() => list.BeginRefresh());
-            Settle();
-        }
+        /// <summary>Pulls a list down to refresh it: the screen's n-th (1-based) pull item.</summary>
+        public void PullToRefresh(int n = 1) => TapNth("to refresh", n);
 
         /// <summary>The items on the screen: Number, Kind ("text", "entry", "button", "row", "tap", ...) and Text.</summary>
         public IReadOnlyList<(int Number, string Kind, string Text)> Items
