@@ -10,8 +10,8 @@ namespace DralaTec.Tests.Harness
 {
     /// <summary>
     /// A phone with the app installed, used as a person would through AndroidHost's Screen: its
-    /// own HOME (the app's database, files and saved properties) and picture folder
-    /// (DRALATEC_PICTURES). Each Start is a new app process: the app's assemblies load afresh into
+    /// own HOME (the app's database, files and saved properties), picture folder
+    /// (DRALATEC_PICTURES) and position (DRALATEC_LOCATION). Each Start is a new app process: the app's assemblies load afresh into
     /// their own load context, so no static state survives a Stop, as none survives on a device.
     /// Call every member on the test's thread: it is the app's main thread.
     /// </summary>
@@ -33,6 +33,9 @@ namespace DralaTec.Tests.Harness
         /// <summary>The gallery and camera stand-in's folder: picks come from its image files.</summary>
         public string Pictures { get; }
 
+        /// <summary>The device's position as "LATITUDE,LONGITUDE" (DRALATEC_LOCATION) from the next Start; null: location is off.</summary>
+        public string Location { get; set; }
+
         /// <summary>Starts the app (the launcher activity) with AppConfig.WebAPIUrl set to the address, and waits until it settles.</summary>
         public void Start(string webApiUrl)
         {
@@ -41,6 +44,7 @@ namespace DralaTec.Tests.Harness
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             Environment.SetEnvironmentVariable("DRALATEC_PICTURES", Pictures);
+            Environment.SetEnvironmentVariable("DRALATEC_LOCATION", Location);
             process = new AppProcess();
             reflectionScope = process.EnterContextualReflection();
             var host = process.LoadFromAssemblyName(new AssemblyName("AndroidHost"));

@@ -195,7 +195,6 @@ namespace DralaTec.Tests.Jobs
                 desk.WaitFor("Priority | * | Critical");
                 OpenLocationPicker(desk, "North Campus > Block A");
                 desk.Tap("Reset");
-                NoFix(desk);
                 desk.Tap("North Campus");
                 desk.Tap("Block B");
                 desk.WaitFor("North Campus > Block B");
@@ -214,13 +213,6 @@ namespace DralaTec.Tests.Jobs
         {
             phone.Tap(field);
             phone.WaitFor("== LocationSelectorPage ==");
-            NoFix(phone);
-        }
-
-        /// <summary>The nearby suggestions want a fix this machine's location service cannot give: dismisses that error.</summary>
-        static void NoFix(Device phone)
-        {
-            while (phone.Shows("Unknown error.")) phone.Answer("OK");
         }
     }
 }

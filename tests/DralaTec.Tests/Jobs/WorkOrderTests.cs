@@ -89,6 +89,36 @@ namespace DralaTec.Tests.Jobs
         }
 
         [Fact]
+        public void LocationPickerSuggestsTheLocationsNearTheDeviceOrSaysLocationIsOff()
+        {
+            using (var server = new WebApi())
+            using (var phone = new Device())
+            {
+                phone.Start(server.Url);
+                phone.SignIn("supervisor");
+                phone.WaitFor("WO-000017");
+                phone.Tap("+");
+                phone.WaitFor("== WorkDetailPage ==");
+                OpenLocationPicker(phone);
+                phone.WaitFor("Location is not enabled. Please enable location");
+                Assert.DoesNotContain("-- alert", phone.Screen);
+
+                phone.Stop();
+                phone.Location = "37.4225,-122.085";
+                phone.Start(server.Url);
+                phone.WaitFor("WO-000017");
+                phone.Tap("+");
+                phone.WaitFor("== WorkDetailPage ==");
+                OpenLocationPicker(phone);
+                phone.WaitFor("Carpark 1");
+                var texts = phone.Items.Select(i => i.Text).ToList();
+                Assert.Equal("Block B", texts[texts.IndexOf("Nearby Locations") + 1]);
+                phone.Tap("Block B");
+                phone.WaitFor("Location | * | Drala Facilities Estate > North Campus > Block B");
+            }
+        }
+
+        [Fact]
         public void StaffCreatesWorksWithLocationEquipmentCodesTechnicianContractAndChecklist()
         {
             using (var server = new WebApi())
@@ -363,12 +393,11 @@ namespace DralaTec.Tests.Jobs
             phone.RunUntil(() => !phone.Shows("== ListSelectorPage =="), "the list closes");
         }
 
-        /// <summary>Opens the location picker; its nearby suggestions want a fix this machine's location service cannot give: dismisses that error.</summary>
+        /// <summary>Opens the location picker.</summary>
         static void OpenLocationPicker(Device phone)
         {
             phone.Tap("Location | *");
             phone.WaitFor("== LocationSelectorPage ==");
-            while (phone.Shows("Unknown error.")) phone.Answer("OK");
         }
     }
 }
