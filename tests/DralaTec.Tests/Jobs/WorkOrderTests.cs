@@ -96,9 +96,7 @@ namespace DralaTec.Tests.Jobs
             {
                 phone.Start(server.Url);
                 phone.SignIn("supervisor");
-                phone.WaitFor("WO-000017");
-                phone.Tap("+");
-                phone.WaitFor("== WorkDetailPage ==");
+                OpenNewWork(phone);
                 OpenLocationPicker(phone);
                 phone.WaitFor("Location is not enabled. Please enable location");
                 Assert.DoesNotContain("-- alert", phone.Screen);
@@ -106,9 +104,7 @@ namespace DralaTec.Tests.Jobs
                 phone.Stop();
                 phone.Location = "37.4225,-122.085";
                 phone.Start(server.Url);
-                phone.WaitFor("WO-000017");
-                phone.Tap("+");
-                phone.WaitFor("== WorkDetailPage ==");
+                OpenNewWork(phone);
                 OpenLocationPicker(phone);
                 phone.WaitFor("Carpark 1");
                 var texts = phone.Items.Select(i => i.Text).ToList();
@@ -126,9 +122,7 @@ namespace DralaTec.Tests.Jobs
             {
                 phone.Start(server.Url);
                 phone.SignIn("supervisor");
-                phone.WaitFor("WO-000017");
-                phone.Tap("+");
-                phone.WaitFor("== WorkDetailPage ==");
+                OpenNewWork(phone);
                 phone.TapNth("Submit for Site Investigation", 1);
                 phone.WaitFor("Location is required");
                 foreach (var field in new[] { "Work Description", "Type Of Work", "Type Of Service" })
@@ -382,6 +376,14 @@ namespace DralaTec.Tests.Jobs
             phone.WaitFor(number);
             phone.Tap(number);
             phone.WaitFor("DetailPage ==");
+        }
+
+        /// <summary>Waits for the work inbox's last row, then taps + for a new work.</summary>
+        static void OpenNewWork(Device phone)
+        {
+            phone.WaitFor("WO-000017");
+            phone.Tap("+");
+            phone.WaitFor("== WorkDetailPage ==");
         }
 
         /// <summary>Taps the field, then the value in the list it opens.</summary>
