@@ -117,8 +117,16 @@ namespace DralaTec.Tests.Harness
         /// <summary>Keeps the app running until the main thread is quiet.</summary>
         public void Settle() => screen.Settle();
 
-        /// <summary>Taps the first tappable item (button, row, tappable label) whose text contains this.</summary>
-        public void Tap(string text) => screen.Tap(text);
+        /// <summary>
+        /// Taps the first tappable item (button, row, tappable label) whose text contains this. Waits
+        /// for the text first: work the app starts on a background thread (as the hierarchy picker
+        /// does when it opens a node) can still be filling the screen after it settles.
+        /// </summary>
+        public void Tap(string text)
+        {
+            if (!Shows(text)) WaitFor(text);
+            screen.Tap(text);
+        }
 
         /// <summary>Taps the n-th (1-based) tappable item whose text is exactly this.</summary>
         public void TapNth(string text, int n)
