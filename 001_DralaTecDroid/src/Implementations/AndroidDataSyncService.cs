@@ -34,8 +34,14 @@ namespace DralaTec.Droid.Implementations
                 lock (sync)
                 {
                     serviceRunning = true;
-                    SyncRecordManager.SyncOutboxRecords();
-                    serviceRunning = false;
+                    try
+                    {
+                        SyncRecordManager.SyncOutboxRecords();
+                    }
+                    finally
+                    {
+                        serviceRunning = false;
+                    }
                 }
             });
         }
