@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace DralaTec.DataFramework
@@ -95,14 +96,14 @@ namespace DralaTec.DataFramework
         public ViewModelBase(Page page)
         {
             this.page = page;
-            // Fields are set directly so no events fire before binding; the parameterless
-            // constructor leaves both false.
+            // Fields are set directly so no events fire before binding.
             isBusy = false;
             isNotBusy = true;
         }
 
         public ViewModelBase()
         {
+            isNotBusy = true;
         }
 
         protected Command backCommand;
@@ -122,20 +123,19 @@ namespace DralaTec.DataFramework
             CurrentTab = currentTab;
         }
 
-        public virtual void ClearNavigation()
+        public virtual async Task ClearNavigation()
         {
             if (page.Navigation != null)
             {
-                // Pops are not awaited, so the loops rely on the stack counts dropping
-                // synchronously.
+                // Each pop is awaited, since a stack's count drops only when its pop completes.
                 while (page.Navigation.ModalStack.Count > 0)
                 {
-                    page.Navigation.PopModalAsync();
+                    await page.Navigation.PopModalAsync();
                 }
                 // Keeps the root page of the navigation stack.
                 while (page.Navigation.NavigationStack.Count > 1)
                 {
-                    page.Navigation.PopAsync();
+                    await page.Navigation.PopAsync();
                 }
             }
         }
@@ -147,7 +147,7 @@ namespace DralaTec.DataFramework
             {
                 Device.BeginInvokeOnMainThread(async () => {
                     await page.DisplayAlert("Session Expired!", "Please log in again.", null, "Ok");
-                    ClearNavigation();
+                    await ClearNavigation();
                     Application.Current.MainPage = p;
                     return;
                 });
