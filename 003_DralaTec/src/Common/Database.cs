@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -76,7 +77,8 @@ namespace DralaTec.Common
             // The server's timestamps are fetched before anything else, so a failure here escapes
             // before any callback runs.
             AppSession.DBTablesSyncTimings = await OnlineService.Instance.GetMasterDataSyncDateTime(AppConfig.OfflineClasses);
-            if (!FileManager.Instance.FileExistsInApplicationData(AppConfig.DBSyncFileName))
+            // An empty sync file holds no stamps, so it counts as no file.
+            if (!FileManager.Instance.FileExistsInApplicationData(AppConfig.DBSyncFileName) || GetTimeStamps() == null)
             {
                 try
                 {
@@ -105,6 +107,15 @@ namespace DralaTec.Common
                     {
                         var classesListDict = new Dictionary<string, Tuple<DateTime, bool>>();
                         var toAlwaysBeUpdatedTables = new Dictionary<string, DateTime>();
+                        // A class added after the first download has no stamp yet: it starts at 0,
+                        // so it is created and fetched like a table whose schema changed.
+                        foreach (var offlineClass in AppConfig.OfflineClasses)
+                        {
+                            if (!timeStampsDict.ContainsKey(offlineClass))
+                            {
+                                timeStampsDict.Add(offlineClass, 0);
+                            }
+                        }
                         foreach (var item in timeStampsDict)
                         {
                             currentTableName = item.Key;
@@ -199,12 +210,11 @@ namespace DralaTec.Common
             try
             {
                 var ty = Type.GetType(string.Format("{0}.{1}", Database.Namespace, typeName));
-                // After a schema change the table is rebuilt and fetched in full, so the timestamp
-                // filter is dropped.
+                // After a schema change the table is fetched in full, so the timestamp filter is
+                // dropped; it is rebuilt only once the rows are in, so a failed fetch leaves it as
+                // it was, and the next sync tries again.
                 if (tableRequiresUpdate)
                 {
-                    DatabaseConnection.DropTable(DatabaseConnection.GetMapping(ty));
-                    DatabaseConnection.CreateTable(ty);
                     localTimeStamp = null;
                 }
                 var client = OnlineService.ClientWithCompression;
@@ -214,13 +224,18 @@ namespace DralaTec.Common
                 {
                     // Incremental fetch; the returned rows are upserted by primary key, so rows
                     // deleted on the server stay in the local table.
-                    urlString += $"?timestamp={localTimeStamp:yyyy-MM-dd HH:mm:ss}";
+                    urlString += $"?timestamp={localTimeStamp?.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}";
                 }
                 var URI = new Uri(AppConfig.WebAPIUrl + urlString);
                 HttpResponseMessage response = await client.GetAsync(URI);
                 string responseString = await response.Content.ReadAsStringAsync();
 
                 var list = JsonConvert.DeserializeObject(responseString, ty.MakeArrayType());
+                if (tableRequiresUpdate)
+                {
+                    DatabaseConnection.DropTable(DatabaseConnection.GetMapping(ty));
+                    DatabaseConnection.CreateTable(ty);
+                }
                 InsertOrReplaceAll((IList)list, ty, true);
                 return true;
             }

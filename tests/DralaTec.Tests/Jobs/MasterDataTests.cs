@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using DralaTec.Tests.Harness;
@@ -23,6 +24,8 @@ namespace DralaTec.Tests.Jobs
                 var first = Stamps(phone.ReadDataFile("dbsync1.dat"));
                 Assert.Equal(32, first.Length);
                 phone.Stop();
+                // As an app version without the codes class left it: no stamp for OMCode, which the next start must fetch.
+                File.WriteAllText(Path.Combine(phone.Home, ".config", "dbsync1.dat"), string.Concat(first.Where(p => !p.StartsWith("OMCode;")).Select(p => p + ";")));
 
                 // The server renames an equipment; the app's stored session is gone with the old server.
                 var changed = DateTime.Now.ToString("s");
@@ -36,9 +39,9 @@ namespace DralaTec.Tests.Jobs
                 phone.SignIn("supervisor");
                 phone.WaitFor("Work: All");
                 var later = Stamps(phone.ReadDataFile("dbsync1.dat"));
-                var updated = first.Zip(later, (a, b) => a == b ? null : b.Split(';')[0]).Where(n => n != null).ToList();
-                // The equipment, and the link classes without a key that the server never stamps.
-                Assert.Equal(new[] { "OMFMSSettingZoneWBSItemGLSegmentValue", "OMContractTypeOfService", "OMEquipment", "OMPositionBusinessEntity",
+                var updated = later.Except(first).Select(p => p.Split(';')[0]).ToList();
+                // The equipment, the codes that had no stamp, and the link classes without a key that the server never stamps.
+                Assert.Equal(new[] { "OMFMSSettingZoneWBSItemGLSegmentValue", "OMCode", "OMContractTypeOfService", "OMEquipment", "OMPositionBusinessEntity",
                     "OMPositionCostCentre", "OMPositionLocation", "OMPositionEquipment", "OMPositionTypeOfService" }.OrderBy(n => n), updated.OrderBy(n => n));
 
                 phone.Tap("open the side menu");
