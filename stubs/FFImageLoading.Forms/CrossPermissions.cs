@@ -9,6 +9,7 @@ namespace Plugin.Permissions.Abstractions
     public enum Permission
     {
         Unknown,
+        Camera,
         MediaLibrary,
         Storage
     }

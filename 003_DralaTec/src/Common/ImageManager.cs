@@ -75,9 +75,13 @@ namespace DralaTec.Common
             if (isResized)
             {
                 // The source file is deleted only after a successful resize; on failure it stays
-                // and no callback fires.
+                // and the error callback fires.
                 File.Delete(result.Path);
                 callback(resizedFilePath);
+            }
+            else if (errorCallback != null)
+            {
+                errorCallback.Invoke(Errors.Unknown_Error);
             }
         }
 
@@ -95,14 +99,17 @@ namespace DralaTec.Common
                     errorCallback.Invoke(Errors.Not_Supported);
                 return;
             }
-            // Capture is gated on the Storage permission.
-            var cameraPermission = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
-            if (cameraPermission != PermissionStatus.Granted)
+            // Capture is gated on the Camera and Storage permissions; both are asked for when
+            // either is missing.
+            var cameraPermission = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+            var storagePermission = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
+            if (cameraPermission != PermissionStatus.Granted || storagePermission != PermissionStatus.Granted)
             {
-                var cameraPermissionResults = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
-                cameraPermission = cameraPermissionResults[Permission.Storage];
+                var cameraPermissionResults = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera, Permission.Storage);
+                cameraPermission = cameraPermissionResults[Permission.Camera];
+                storagePermission = cameraPermissionResults[Permission.Storage];
             }
-            if (cameraPermission != PermissionStatus.Granted)
+            if (cameraPermission != PermissionStatus.Granted || storagePermission != PermissionStatus.Granted)
             {
                 if (errorCallback != null)
                     errorCallback.Invoke(Errors.Permission_Denied);
@@ -126,6 +133,10 @@ namespace DralaTec.Common
             {
                 File.Delete(result.Path);
                 callback(resizedFilePath);
+            }
+            else if (errorCallback != null)
+            {
+                errorCallback.Invoke(Errors.Unknown_Error);
             }
         }
     }

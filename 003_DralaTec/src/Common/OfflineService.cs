@@ -217,7 +217,7 @@ namespace DralaTec.Common
                 "select c.* from OMCode c left join OMCodeType ct on c.CodeTypeID = ct.ObjectID where {0}( ct.ObjectName = '{1}'{2}) AND c.IsDeleted = 0",
                 includingID.HasValue ? string.Format("c.ObjectID = '{0}' OR ", includingID.Value.ToString()) : "",
                 codeType,
-                string.Format(" AND c.ParentID = '{0}'", parentID.HasValue ? parentID.GetValueOrDefault().ToString() : null));
+                parentID.HasValue ? string.Format(" AND c.ParentID = '{0}'", parentID.GetValueOrDefault().ToString()) : " AND c.ParentID is null");
 
             return db.Query<OMCode>(query);
         }
@@ -485,8 +485,8 @@ SELECT eqchild1.objectid FROM OMEquipment eqchild1 INNER JOIN accessibleEquipmen
 SELECT DISTINCT L.ObjectID FROM OMPositionLocation PL INNER JOIN OMLocation L ON L.ObjectID = PL.LocationID WHERE L.IsDeleted = 0 AND PL.PositionID IN ({0})
 UNION ALL
 SELECT locchild1.objectid FROM OMLocation locchild1 INNER JOIN accessibleLocation_tree ON locchild1.parentid = accessibleLocation_tree.objectid WHERE locchild1.IsDeleted = 0)
-SELECT t0.* FROM OMEquipment t0 INNER JOIN OMLocation t1 ON t0.LocationID = t1.ObjectID 
-WHERE t0.IsDeleted = 0 AND t1.IsDeleted = 0
+SELECT t0.* FROM OMEquipment t0 LEFT JOIN OMLocation t1 ON t0.LocationID = t1.ObjectID 
+WHERE t0.IsDeleted = 0 AND (t0.LocationID is null OR t1.IsDeleted = 0)
 AND t0.ObjectID IN (Select ObjectID FROM equipment_tree et)
 AND t0.ObjectID IN (SELECT ObjectID FROM accessibleEquipment_tree aet) 
 AND t0.IsPhysicalEquipment = 1

@@ -519,16 +519,16 @@ namespace DralaTec.Common
         }
 
         /// <summary>
-        /// No-argument overloads forward to the full versions with every default. They call the
-        /// singleton, not this.
+        /// No-argument overloads forward to the full versions with no state and every default.
+        /// They call the singleton, not this.
         /// </summary>
         public Task<List<OMWork>> GetWorks()
         {
-            return instance.GetWorks();
+            return instance.GetWorks(null);
         }
         public Task<List<OMCase>> GetCases()
         {
-            return instance.GetCases();
+            return instance.GetCases(null);
         }
         #endregion
 
@@ -613,9 +613,9 @@ namespace DralaTec.Common
                 while (ex != null)
                 {
                     errormessage += "Error Message:" + ex.Message.ToString() + "\r\n";
-                    // StackTrace is null for an exception that was never thrown. The resulting
-                    // NullReferenceException is silently swallowed, and nothing gets reported.
-                    errormessage += "Stack Trace  :\r\n" + ex.StackTrace.ToString() + "\r\n";
+                    // StackTrace is null for an exception that was never thrown; it is then left
+                    // empty.
+                    errormessage += "Stack Trace  :\r\n" + ex.StackTrace + "\r\n";
                     ex = ex.InnerException;
                 }
 
@@ -623,7 +623,7 @@ namespace DralaTec.Common
                 Dictionary<string, string> d = new Dictionary<string, string>();
                 // User is null before login. Json.NET still writes the key with a null value.
                 d.Add("User", AppSession.User?.ObjectName);
-                d.Add("Datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.zzz"));
+                d.Add("Datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
                 if (additionalProperties != null)
                 {
                     foreach (string key in additionalProperties.Keys)

@@ -123,9 +123,11 @@ namespace DralaTec.Common
                                     {
                                         // On failure the response body is kept as the status, so
                                         // the record counts as not successful and is retried. The
-                                        // change is held only in memory.
+                                        // change is held only in memory. The later records wait
+                                        // for it, as they may depend on it.
                                         incomingRecord.Status = m;
                                         incomingRecord.LastSyncDateTime = DateTime.Now;
+                                        break;
                                     }
                                 }
                             }

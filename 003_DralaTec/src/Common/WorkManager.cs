@@ -139,10 +139,10 @@ namespace DralaTec.Common
             if (freshData != null)
             {
                 var oldWork = Works.FirstOrDefault(w => w.ObjectID == objectID);
-                // If no item has this ObjectID, IndexOf returns -1 and the assignment below
-                // throws.
+                // A work that is not listed has nothing to replace, as in CaseManager.
                 int index = Works.IndexOf(oldWork);
-                Works[index] = freshData;
+                if (index >= 0)
+                    Works[index] = freshData;
             }
         }
     }

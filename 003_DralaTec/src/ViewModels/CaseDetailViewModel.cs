@@ -601,8 +601,23 @@ namespace DralaTec.ViewModels
             // posts to api/Case/Save. The whole edited case is sent as the JSON body.
             var URL = AppConfig.WebAPIUrl + "api/Case/" + action;
             var medias = new StringContent(JsonConvert.SerializeObject(Case), System.Text.Encoding.UTF8, "application/json");
-            var response = await OnlineService.BackgroundServiceClient.PostAsync(URL, medias);
-            string responseContent = await response.Content.ReadAsStringAsync();
+            HttpResponseMessage response;
+            string responseContent;
+            // A request that fails (no network, a timeout) shows the unknown error.
+            try
+            {
+                response = await OnlineService.BackgroundServiceClient.PostAsync(URL, medias);
+                responseContent = await response.Content.ReadAsStringAsync();
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await page.DisplayAlert(Errors.Error, Errors.Unknown_Error, DisplayableResources.Ok);
+                    IsBusy = false;
+                });
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
@@ -612,7 +627,7 @@ namespace DralaTec.ViewModels
                 // server just assigned it.
                 if (Case.IsNew && resultCase != null)
                 {
-                    msg.AppendLine("Reference Number: " + resultCase.ObjectNumber);
+                    msg.AppendLine().Append("Reference Number: " + resultCase.ObjectNumber);
                 }
                 Device.BeginInvokeOnMainThread(async () =>
                 {
@@ -646,10 +661,12 @@ namespace DralaTec.ViewModels
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // For other failures the response body is read as JSON with a Message field,
-                    // and that message is shown to the user.
+                    // and that message is shown to the user; an empty or non-JSON body shows the
+                    // unknown error.
                     var errorBody = new { Message = "" };
-                    var error = JsonConvert.DeserializeAnonymousType(responseContent, errorBody);
-                    await page.DisplayAlert(Errors.Error, error.Message, DisplayableResources.Ok);
+                    var error = errorBody;
+                    try { error = JsonConvert.DeserializeAnonymousType(responseContent, errorBody); } catch (JsonException) { error = null; }
+                    await page.DisplayAlert(Errors.Error, error?.Message ?? Errors.Unknown_Error, DisplayableResources.Ok);
                     IsBusy = false;
                 });
             }

@@ -485,8 +485,23 @@ namespace DralaTec.ViewModels
             // to WebAPIUrl + "api/Case/Submit".
             string urlPath = AppConfig.WebAPIUrl + "api/Case/" + action;
             var content = new StringContent(JsonConvert.SerializeObject(Case), Encoding.UTF8, "application/json");
-            var response = await OnlineService.BackgroundServiceClient.PostAsync(urlPath, content);
-            var responseContent = await response.Content.ReadAsStringAsync();
+            HttpResponseMessage response;
+            string responseContent;
+            // A request that fails (no network, a timeout) shows the unknown error.
+            try
+            {
+                response = await OnlineService.BackgroundServiceClient.PostAsync(urlPath, content);
+                responseContent = await response.Content.ReadAsStringAsync();
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await page.DisplayAlert(Errors.Error, Errors.Unknown_Error, DisplayableResources.Ok);
+                    IsBusy = false;
+                });
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
@@ -496,9 +511,8 @@ namespace DralaTec.ViewModels
                 // the server returns.
                 if (Case.IsNew && respOMCase != null)
                 {
-                    // AppendLine adds the line break after the reference text, so it follows the
-                    // success sentence on the same line.
-                    msg.AppendLine("Reference Number: " + respOMCase.ObjectNumber);
+                    // The reference number goes on a line of its own.
+                    msg.AppendLine().Append("Reference Number: " + respOMCase.ObjectNumber);
                 }
 
                 Device.BeginInvokeOnMainThread(async () =>
@@ -531,9 +545,10 @@ namespace DralaTec.ViewModels
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // Other failures expect an error body with a Message field to show to the
-                    // user.
-                    var respObj = JsonConvert.DeserializeAnonymousType(responseContent, new { Message = "" });
-                    await page.DisplayAlert(Errors.Error, respObj.Message, DisplayableResources.Ok);
+                    // user; an empty or non-JSON body shows the unknown error.
+                    var respObj = new { Message = "" };
+                    try { respObj = JsonConvert.DeserializeAnonymousType(responseContent, respObj); } catch (JsonException) { respObj = null; }
+                    await page.DisplayAlert(Errors.Error, respObj?.Message ?? Errors.Unknown_Error, DisplayableResources.Ok);
                     IsBusy = false;
                 });
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DralaTec.Common;
@@ -53,11 +54,19 @@ namespace DralaTec.ViewModels
 
 			this.IsBusy = true;
 
-			// Runs the sync off the UI thread; if DoWork throws, IsBusy is never cleared.
+			// Runs the sync off the UI thread; if DoWork throws, the error is logged and IsBusy is
+			// still cleared.
 			Task.Factory.StartNew(() =>
 			{
 				// Check If there's anything new to sync
-				DataSyncService.Instance.DoWork();
+				try
+				{
+					DataSyncService.Instance.DoWork();
+				}
+				catch (Exception ex)
+				{
+					LocalErrorLogManager.Instance.LogException(ex);
+				}
 
 				Device.BeginInvokeOnMainThread(() =>
 				{

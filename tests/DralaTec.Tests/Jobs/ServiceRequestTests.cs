@@ -52,8 +52,14 @@ namespace DralaTec.Tests.Jobs
 
                     phone.WaitFor("Step: 4 of 4");
                     Assert.Contains("(1)", phone.Screen);
+                    // With the server out of reach the submit fails and can be tried again.
+                    server.Offline = true;
                     phone.Tap("Submit to Helpdesk");
-                    phone.WaitFor("Your Service Request is submitted successfully.Reference Number: SR-000007");
+                    phone.WaitFor("Unknown error.");
+                    phone.Answer("OK");
+                    server.Offline = false;
+                    phone.Tap("Submit to Helpdesk");
+                    phone.WaitFor("Your Service Request is submitted successfully.\n   Reference Number: SR-000007");
                     phone.Answer("OK");
                     phone.WaitFor("Service Request: All");
                     phone.WaitFor("SR-000007 | Pending Helpdesk");

@@ -117,7 +117,14 @@ namespace DralaTec.Tests.Jobs
         [Fact]
         public void StaffCreatesWorksWithLocationEquipmentCodesTechnicianContractAndChecklist()
         {
-            using (var server = new WebApi())
+            // Carpark 1 stands outside North Campus, the contract's location.
+            using (var server = new WebApi(seed =>
+            {
+                var carpark = seed["MasterData"]["OMLocation"].AsArray().First(l => (string)l["ObjectName"] == "Carpark 1");
+                carpark["ParentID"] = "50000000-0000-0000-0000-000000000001";
+                carpark["HierarchyPath"] = "/1/5/";
+                carpark["FullPath"] = "Drala Facilities Estate > Carpark 1";
+            }))
             using (var phone = new Device())
             {
                 phone.Start(server.Url);
@@ -131,6 +138,18 @@ namespace DralaTec.Tests.Jobs
                 phone.TypeInto("editor", 1, "Light fitting loose in lobby");
                 Pick(phone, "Type Of Work", "Corrective Work (CW)");
                 Pick(phone, "Type Of Service", "Electrical");
+                OpenLocationPicker(phone);
+                phone.TypeInto("search", 1, "Block B");
+                phone.Tap("Block B");
+                phone.WaitFor("Location | * | Drala Facilities Estate > North Campus > Block B");
+                // The contract covers North Campus: moving the work to a car park outside it drops the contract.
+                Pick(phone, "Contract |", "Acme Facilities Pte Ltd - Term Maintenance Contract");
+                OpenLocationPicker(phone);
+                phone.TypeInto("search", 1, "Carpark 1");
+                phone.Tap("Carpark 1");
+                phone.WaitFor("Location | * | Drala Facilities Estate > Carpark 1");
+                Assert.Contains("Contract |", phone.Screen);
+                Assert.DoesNotContain("Term Maintenance Contract", phone.Screen);
                 OpenLocationPicker(phone);
                 phone.TypeInto("search", 1, "Block B");
                 phone.Tap("Block B");
