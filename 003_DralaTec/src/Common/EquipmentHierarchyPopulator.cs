@@ -31,9 +31,11 @@ namespace DralaTec.Common
 
         public List<HierarchicalObject> PopulateBySearch(string keyword, Guid? parentID, Guid ? additionalParameterID, string objectTypeName, bool selectLogical, bool selectPhysical)
         {
-            // Only keyword, parent, type name and the additional parameter reach the query; the
-            // two selection flags are not passed on.
-            return OfflineService.Instance.GetEquipmentByKeywordFromCurrentLevel(keyword, parentID, objectTypeName, additionalParameterID);
+            // The search lists physical equipment only, so it is selectable only when physical
+            // items are.
+            var equipment = OfflineService.Instance.GetEquipmentByKeywordFromCurrentLevel(keyword, parentID, objectTypeName, additionalParameterID);
+            equipment.ForEach(e => e.IsSelectable = e.IsSelectable.GetValueOrDefault() && selectPhysical);
+            return equipment;
         }
     }
 }

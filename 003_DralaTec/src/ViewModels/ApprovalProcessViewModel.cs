@@ -139,6 +139,8 @@ namespace DralaTec.ViewModels
 
         private async void Confirm()
         {
+            // A second tap while the first confirmation runs is ignored.
+            if (IsBusy) return;
             var validationMessage = string.Empty;
 
             if (SelectedApprovalProcess == null)

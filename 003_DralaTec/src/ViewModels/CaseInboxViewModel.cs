@@ -186,6 +186,8 @@ namespace DralaTec.ViewModels
         }
         private void ExecuteLoadMoreCommand()
         {
+            // A page that is still loading takes the same cursor, so scrolling waits for it.
+            if (IsLoading) return;
             ExecuteLoadMoreCommand(CurrentTab);
         }
 
@@ -211,11 +213,12 @@ namespace DralaTec.ViewModels
         }
 
         /// <summary>
-        /// Switching tabs loads into the existing list without clearing it first.
+        /// Switching tabs clears the list first, as a new search does.
         /// </summary>
         public override void ExecuteSetCurrentTabCommand(string currentTab = null)
         {
             CurrentTab = currentTab;
+            CaseManager.Instance.ClearCases();
             ExecuteLoadMoreCommand(currentTab);
         }
 

@@ -291,10 +291,6 @@ namespace DralaTec.ViewModels
 
         public async Task SearchAsync(string keyword)
         {
-            // A search replaces the whole browse history with a single result level, so Previous
-            // cannot go back from it.
-            this.LocationStack.Clear();
-
             await Task.Run(() =>
             {
                 List<HierarchicalObject> locations = this.Populator.PopulateBySearch(keyword, null, null, this.ObjectTypeName, this.SelectLogical, this.SelectPhysical);
@@ -302,6 +298,10 @@ namespace DralaTec.ViewModels
                 // A search level has no parent ID and keeps the keyword it was built from.
                 var level = new LocationSelectorLevel(null, keyword, locations);
 
+                // A search replaces the whole browse history with a single result level, so
+                // Previous cannot go back from it; a search that fails leaves the history as it
+                // was.
+                this.LocationStack.Clear();
                 this.LocationStack.Push(level);
 
                 return;
@@ -309,6 +309,7 @@ namespace DralaTec.ViewModels
 
             this.OnPropertyChanged("LocationStack");
             this.OnPropertyChanged("CurrentLevel");
+            this.OnPropertyChanged("SuggestionVisible");
 
             return;
         }

@@ -177,6 +177,8 @@ namespace DralaTec.ViewModels
         /// </summary>
         void ExecuteLoadMoreCommand()
         {
+            // A page that is still loading takes the same cursor, so scrolling waits for it.
+            if (IsLoading) return;
             ExecuteLoadMoreCommand(CurrentTab);
         }
         /// <summary>
@@ -211,8 +213,10 @@ namespace DralaTec.ViewModels
         public override void ExecuteSetCurrentTabCommand(string currentTab = null)
         {
             CurrentTab = currentTab ?? "";
-            // The raw argument is passed on, so a null tab reaches the download as null, while
-            // CurrentTab holds "".
+            // The works of the previous tab are cleared first, as a new search does. The raw
+            // argument is passed on, so a null tab reaches the download as null, while CurrentTab
+            // holds "".
+            WorkManager.Instance.ClearWorks();
             ExecuteLoadMoreCommand(currentTab);
         }
         Command addWorkCommand;

@@ -146,6 +146,8 @@ namespace DralaTec.ViewModels
 		public Command LoadMoreCommand => loadMoreCommand ?? (loadMoreCommand = new Command(() => ExecuteLoadMoreCommand()));
 		private void ExecuteLoadMoreCommand()
 		{
+			// A page that is still loading takes the same cursor, so scrolling waits for it.
+			if (IsLoading) return;
 			ExecuteLoadMoreCommand(base.CurrentTab);
 		}
 		/// <summary>
@@ -178,7 +180,8 @@ namespace DralaTec.ViewModels
 		public override void ExecuteSetCurrentTabCommand(string currentTab = null)
 		{
 			base.CurrentTab = currentTab ?? "";
-
+			// The orders of the previous tab are cleared first, as a new search does.
+			WorkManager.Instance.ClearWorks();
 			ExecuteLoadMoreCommand(currentTab);
 		}
 
