@@ -79,7 +79,7 @@ namespace DralaTec.Views
             Label CheckListText = new Label() { TextColor = BaseColor, FontSize = 20 };
             // Mandatory means IsMandatoryField == 1 and not a section header. This must match the
             // filter in UpdateChecklistCompletion, or the label can read, say, "4 out of 3".
-            ChecklistItemCount = this.TaskCheckListItems.Where(x => x.ChecklistItem.IsMandatoryField == 1 && x.ChecklistItem.ChecklistType != 5).Count();
+            ChecklistItemCount = this.TaskCheckListItems.Where(x => x.ChecklistID == Checklist.ObjectID && x.ChecklistItem.IsMandatoryField == 1 && x.ChecklistItem.ChecklistType != 5).Count();
             // The total is baked into the format string once per render. Only the completed count
             // is bound, so a change to ChecklistItemCount alone does not refresh the label.
             CheckListText.SetBinding(Label.TextProperty, new Binding("CheckListCompletedCount", BindingMode.OneWay, null, null, "{0} out of " + this.ChecklistItemCount.ToString() + " mandatory item(s) completed", null));
@@ -94,6 +94,7 @@ namespace DralaTec.Views
             {
                 this.RenderChecklist();
             }
+            UpdateChecklistCompletion();
         }
         /// <summary>
         /// Raises PropertyChanged so the header label bound with BindingContext = this updates.
@@ -116,13 +117,13 @@ namespace DralaTec.Views
 
         /// <summary>
         /// An item counts as done if any answer form is present: Checked == 1, a single response,
-        /// non-blank Description, or at least one multi response. Entry text goes to Remarks, which
-        /// is not checked here.
+        /// non-blank Remarks (the entry's text), or at least one multi response. Description is
+        /// not checked: it starts as the checklist item's own description.
         /// </summary>
         private void UpdateChecklistCompletion()
         {
             var countInt = 0;
-            foreach (var checklistItem in this.TaskCheckListItems)
+            foreach (var checklistItem in this.TaskCheckListItems.Where(x => x.ChecklistID == Checklist.ObjectID))
             {
                 if (checklistItem.ChecklistItem.IsMandatoryField != 1 ||
                     checklistItem.ChecklistItem.ChecklistType == 5)
@@ -131,7 +132,7 @@ namespace DralaTec.Views
                 }
                 if (checklistItem.Checked != 1 &&
                     !checklistItem.SelectedResponseID.HasValue &&
-                    string.IsNullOrWhiteSpace(checklistItem.Description) &&
+                    string.IsNullOrWhiteSpace(checklistItem.Remarks) &&
                     (checklistItem.SelectedResponsesIDs == null || checklistItem.SelectedResponsesIDs.Count <= 0))
                 {
                     continue;
@@ -236,10 +237,8 @@ namespace DralaTec.Views
                                 isSelectedItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
                                 {
                                     // Deferred to the main thread. Clearing siblings sets their
-                                    // IsSelected, which raises their own IsSelectedChanged with
-                                    // false. That sets SelectedResponseID to null after this
-                                    // handler has stored the new value, and the one-way binding
-                                    // then flips the choice back.
+                                    // IsSelected in code, which raises no IsSelectedChanged (only
+                                    // a tap does), so the new value stays stored.
                                     Device.BeginInvokeOnMainThread(() => 
                                     {
 	                                    if (e.Value)
@@ -318,7 +317,7 @@ namespace DralaTec.Views
                     case 3://Text box
                         var entryControl = new Entry();
                         // The single-line entry writes to Remarks, which the completion count
-                        // ignores. Completion is recomputed only on unfocus, not on each
+                        // reads. Completion is recomputed only on unfocus, not on each
                         // keystroke.
                         entryControl.SetBinding(Entry.TextProperty, "Remarks", BindingMode.TwoWay);
                         entryControl.BindingContext = taskChecklistItem;
@@ -332,7 +331,7 @@ namespace DralaTec.Views
                     case 4:// large Text box
                         var editorControl = new AutoExpandingEditor();
                         // The large text box writes to Description, which the completion count
-                        // does consider. It is recomputed when focus leaves.
+                        // does not read. It is recomputed when focus leaves.
                         editorControl.SetBinding(Editor.TextProperty, "Description", BindingMode.TwoWay);
                         editorControl.BindingContext = taskChecklistItem;
                         editorControl.Unfocused += (object s, FocusEventArgs e) =>

@@ -57,6 +57,8 @@ namespace DralaTec.Tests.Jobs
                 phone.TapNth("Now", 6);
                 phone.Tap("Checklist");
                 phone.WaitFor("0 out of 1 mandatory item(s) completed");
+                phone.TypeInto("editor", 1, "Filter dusty");
+                Assert.Contains("0 out of 1 mandatory item(s) completed", phone.Screen);
                 phone.Tap("Good");
                 phone.WaitFor("1 out of 1 mandatory item(s) completed");
                 phone.TapNth("Save", 1);
@@ -74,6 +76,8 @@ namespace DralaTec.Tests.Jobs
 
                 phone.Tap("WO-000002");
                 phone.WaitFor("Belt replaced, breaker reset");
+                phone.Tap("Checklist");
+                phone.WaitFor("1 out of 1 mandatory item(s) completed");
                 phone.TapNth("Complete", 1);
                 phone.WaitFor("Your Work is submitted successfully.");
                 phone.Answer("OK");
