@@ -99,7 +99,7 @@ namespace DralaTec.Views
             BindingMode.TwoWay,
             propertyChanged: (bindable, old, newValue) =>
             {
-                if (newValue != null) (bindable as CollapsibleChecklistSectionHeader).BackgroundColor = (Color)newValue;
+                if (newValue != null) (bindable as CollapsibleChecklistSectionHeader).Title.TextColor = (Color)newValue;
             });
 
         public CollapsibleChecklistSectionHeader(OMTaskChecklistItem _taskChecklistItem)
@@ -161,7 +161,7 @@ namespace DralaTec.Views
             tg.Tapped += (sender, e) => IsExpanded = !IsExpanded;
             HideShow.GestureRecognizers.Add(tg);
 
-            ContentStack = new StackLayout();
+            ContentStack = new StackLayout { IsVisible = false };
 
             /* the header grid */
             RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });   // For the header row.
