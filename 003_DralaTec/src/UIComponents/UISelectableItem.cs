@@ -16,7 +16,7 @@ namespace DralaTec.UIComponents
         /// Setting the icon colour repaints the radio right away, but any later change of selection
         /// replaces it with the fixed selected or unselected colour.
         /// </summary>
-        public static readonly BindableProperty IconColorProperty = BindableProperty.Create(nameof(IconColor), typeof(Color), typeof(UISelectableItem), Color.LightGray, BindingMode.OneWayToSource,
+        public static readonly BindableProperty IconColorProperty = BindableProperty.Create(nameof(IconColor), typeof(Color), typeof(UISelectableItem), Color.LightGray, BindingMode.OneWay,
             propertyChanged: (bindable, old, newValue) =>
             {
                 if (newValue != null)
@@ -34,7 +34,7 @@ namespace DralaTec.UIComponents
                         }
                     });
 
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(UISelectableItem), string.Empty, BindingMode.OneWayToSource,
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(UISelectableItem), string.Empty, BindingMode.OneWay,
                     propertyChanged: (bindable, old, newValue) =>
                     {
                         if (newValue != null)
@@ -47,7 +47,7 @@ namespace DralaTec.UIComponents
         /// A selection change set in code or by binding updates the radio glyph and colour, but
         /// only a tap raises IsSelectedChanged.
         /// </summary>
-        public static readonly BindableProperty IsSelectedProperty = BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(UISelectableItem), false, BindingMode.OneWayToSource,
+        public static readonly BindableProperty IsSelectedProperty = BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(UISelectableItem), false, BindingMode.OneWay,
             propertyChanged: HandleIsSelectedChanged);
 
         FontAwesomeLabel radio;
@@ -148,6 +148,7 @@ namespace DralaTec.UIComponents
 
             label = new Label()
             {
+                FontSize = this.FontSize,
                 VerticalOptions = LayoutOptions.Center,
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.Start,
