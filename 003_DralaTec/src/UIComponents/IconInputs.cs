@@ -21,9 +21,9 @@ namespace DralaTec.UIComponents
 
 
         /// <summary>
-        /// The initializers below read CaptionFontSize and CaptionColor before any caller can set
-        /// them, so they start from the bindable defaults (15.0 and black). Later changes reach
-        /// them only through the property-changed callbacks.
+        /// The initializers below read CaptionFontSize, CaptionColor and IconColor before any caller
+        /// can set them, so they start from the bindable defaults (15.0, black and light gray).
+        /// Later changes reach them only through the property-changed callbacks.
         /// </summary>
         public IconCaptionUIBase()
         {
@@ -59,6 +59,7 @@ namespace DralaTec.UIComponents
             faLabel = new FontAwesomeLabel()
             {
                 FontSize = CaptionFontSize,
+                TextColor = IconColor,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Start,
                 HorizontalTextAlignment = TextAlignment.Start,
@@ -245,6 +246,7 @@ namespace DralaTec.UIComponents
     {
         private readonly StackLayout _imageStack;
         private readonly ScrollView _scrollView;
+        private NotifyCollectionChangedEventHandler itemsChanged;
         private readonly SvgCachedImage _addButton;
 
         public ImageGallery()
@@ -346,15 +348,15 @@ namespace DralaTec.UIComponents
             });
 
         /// <summary>
-        /// Builds one template instance per item, with the item as its BindingContext. A null or
-        /// empty list clears the strip. A null list stops before any template is used.
+        /// Clears the strip, then builds one template instance per item, with the item as its
+        /// BindingContext. A null list stops before any template is used. The old list's change
+        /// handler is removed.
         /// </summary>
         private void ItemsSourceChanged(BindableObject bindableProperty, object oldValue, object newValue)
         {
-            if (ItemsSource == null || ItemsSource.Count < 1)
-            {
-                _imageStack.Children.Clear();
-            }
+            if (oldValue is INotifyCollectionChanged old)
+                old.CollectionChanged -= itemsChanged;
+            _imageStack.Children.Clear();
 
             if (ItemsSource == null)
                 return;
@@ -367,10 +369,10 @@ namespace DralaTec.UIComponents
             }
 
             // If the new list raises change notifications, every change clears the strip and
-            // rebuilds it from the whole list. Additions and removals are not applied
-            // individually.
+            // rebuilds it from the whole list, until the list is replaced. Additions and removals
+            // are not applied individually.
             if (newValue is INotifyCollectionChanged c)
-                c.CollectionChanged += (sender, args) =>
+                c.CollectionChanged += itemsChanged = (sender, args) =>
                 {
                     _imageStack.Children.Clear();
                     foreach (var item in ItemsSource)
@@ -391,6 +393,7 @@ namespace DralaTec.UIComponents
     {
         private readonly StackLayout _imageStack;
         private readonly ScrollView _scrollView;
+        private NotifyCollectionChangedEventHandler itemsChanged;
 
         public static readonly BindableProperty ImageHeightProperty = BindableProperty.Create(nameof(ImageHeight),
             typeof(double),
@@ -548,10 +551,9 @@ namespace DralaTec.UIComponents
         /// </summary>
         private void ItemsSourceChanged(BindableObject bindableProperty, object oldValue, object newValue)
         {
-            if (ItemsSource == null || ItemsSource.Count < 1)
-            {
-                _imageStack.Children.Clear();
-            }
+            if (oldValue is INotifyCollectionChanged old)
+                old.CollectionChanged -= itemsChanged;
+            _imageStack.Children.Clear();
 
             if (ItemsSource == null)
                 return;
@@ -564,7 +566,7 @@ namespace DralaTec.UIComponents
             }
 
             if (newValue is INotifyCollectionChanged c)
-                c.CollectionChanged += (sender, args) =>
+                c.CollectionChanged += itemsChanged = (sender, args) =>
                 {
                     _imageStack.Children.Clear();
                     foreach (var item in ItemsSource)
