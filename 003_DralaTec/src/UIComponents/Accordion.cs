@@ -101,6 +101,7 @@ namespace DralaTec.UIComponents
             set
             {
                 title.Text = value;
+                title.IsVisible = value != null;
             }
         }
 
@@ -207,8 +208,7 @@ namespace DralaTec.UIComponents
         public Accordion()
         {
             title = new Label { FontSize = TitleFontSize, TextColor = TitleColor, FontAttributes = FontAttributes.Bold, VerticalTextAlignment = TextAlignment.Center, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.StartAndExpand };
-            // Text is always null at this point, so the title starts hidden, and setting Title
-            // later does not make it visible again.
+            // Text is always null at this point, so the title starts hidden until Title is set.
             if (title.Text == null)
                 title.IsVisible = false;
             arrowIcon = new FontAwesomeLabel
