@@ -103,11 +103,11 @@ namespace DralaTec.UIComponents
                 })
             });
 
-            // Runs on every property change, not only IsEnabled, so any other text color set on
-            // the editor is overwritten.
+            // Runs on every property change, not only IsEnabled: an enabled editor shows
+            // EditorFontColor, a disabled one gray.
             PropertyChanged += delegate (object sender, System.ComponentModel.PropertyChangedEventArgs e)
             {
-                editor.TextColor = IsEnabled ? Color.Black : Color.Gray;
+                editor.TextColor = IsEnabled ? EditorFontColor : Color.Gray;
             };
         }
     }

@@ -179,7 +179,7 @@ namespace DralaTec.UIComponents
 
             PropertyChanged += delegate (object sender, System.ComponentModel.PropertyChangedEventArgs e)
             {
-                label.TextColor = IsEnabled ? Color.Black : Color.Gray;
+                label.TextColor = IsEnabled ? LabelFontColor : Color.Gray;
             };
         }
     }
