@@ -25,6 +25,13 @@ namespace DralaTec.Behaviors
             attachedSearchBar.TextChanged += OnClearText;
         }
 
+        protected override void OnDetachingFrom(SearchBar bindable)
+        {
+            bindable.BindingContextChanged -= SearchBar_BindingContextChanged;
+            bindable.TextChanged -= OnClearText;
+            base.OnDetachingFrom(bindable);
+        }
+
         private void SearchBar_BindingContextChanged(object sender, System.EventArgs e)
         {
             OnBindingContextChanged();

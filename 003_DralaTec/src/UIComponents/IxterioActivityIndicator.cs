@@ -60,7 +60,8 @@ namespace DralaTec.UIComponents
             while (!success)
             {
                 success = await Logo.RotateTo(360, 800, Easing.Linear);
-                Logo.Rotation = 0;
+                // The loop runs on a worker thread; the view is changed on the main thread.
+                await Device.InvokeOnMainThreadAsync(() => Logo.Rotation = 0);
             }
         }
 

@@ -74,6 +74,7 @@ namespace DralaTec.UIComponents
 
             IconLabel = new FontAwesomeLabel()
             {
+                Text = IconText,
                 TextColor = Color.White,
                 FontSize = 20,
                 HorizontalOptions = LayoutOptions.Center,
