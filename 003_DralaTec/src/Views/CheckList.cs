@@ -278,14 +278,18 @@ namespace DralaTec.Views
                         };
 
 
+                        // A new item has no answer list yet; it gets an empty one to hold the
+                        // answers.
+                        if (taskChecklistItem.SelectedResponsesIDs == null)
+                            taskChecklistItem.SelectedResponsesIDs = new List<Guid>();
                         if (taskChecklistItem.ChecklistItem.ChecklistResponseSet != null)
                         {
                             foreach (var item in taskChecklistItem.ChecklistItem.ChecklistResponseSet.ChecklistResponses)
                             {
                                 var isSelectedItem = new UISelectableItem(FontAwesomeConstants.FACheckSquareO,FontAwesomeConstants.FASquareO);
                                 isSelectedItem.Text = item.ObjectName;
-                                // SelectedResponsesIDs must be non-null here, and every response
-                                // needs an ObjectID, because .Value throws on null.
+                                // Every response needs an ObjectID, because .Value throws on
+                                // null.
                                 isSelectedItem.IsSelected = taskChecklistItem.SelectedResponsesIDs.Contains(item.ObjectID.Value);
                                 isSelectedItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
                                 {

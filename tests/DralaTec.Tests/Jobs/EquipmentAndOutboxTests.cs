@@ -71,6 +71,7 @@ namespace DralaTec.Tests.Jobs
                 phone.Tap("Outbox");
                 phone.WaitFor("No Records");
 
+                var before = server.Get("supervisor", "api/Work/" + id).AsObject();
                 server.Offline = true;
                 QueueSave(server, phone, id, "WO-000003", "Isolator replaced, awaiting acceptance");
                 phone.PullToRefresh();
@@ -81,6 +82,13 @@ namespace DralaTec.Tests.Jobs
                 phone.RunUntil(() => DescriptionOnServer(server, id) == "Isolator replaced, awaiting acceptance", "the record reaches the server");
                 // The list is read before the upload ends (DoWork returns at once), so the user pulls again.
                 phone.RunUntil(() => { phone.PullToRefresh(); return phone.Screen.Contains("WO-000003 | OMWork | Successful"); }, "a pull shows the record as Successful");
+
+                // A record the server refuses (its work has changed since) holds back the records queued after it.
+                phone.Call("DralaTec.Common.SyncRecordManager", "CreateSyncRecord", (Guid?)Guid.Parse(id), "WO-000003", "OMWork", "Save", "api/Work/Save", before.ToJsonString());
+                QueueSave(server, phone, "c0000000-0000-0000-0000-000000000002", "WO-000002", "AHU-01 fan belt replaced");
+                phone.PullToRefresh();
+                phone.Run(6);
+                Assert.Equal("AHU-01 tripping intermittently", DescriptionOnServer(server, "c0000000-0000-0000-0000-000000000002"));
             }
         }
 

@@ -128,6 +128,14 @@ namespace DralaTec.Tests.Jobs
                 carpark["ParentID"] = "50000000-0000-0000-0000-000000000001";
                 carpark["HierarchyPath"] = "/1/5/";
                 carpark["FullPath"] = "Drala Facilities Estate > Carpark 1";
+                // The checklist also asks, optionally, with checkboxes.
+                var items = seed["MasterData"]["OMChecklistItem"].AsArray();
+                var checkboxes = items[0].DeepClone();
+                checkboxes["ObjectID"] = "a1000000-0000-0000-0000-000000000003";
+                checkboxes["ChecklistType"] = 2;
+                checkboxes["StepNumber"] = 3;
+                checkboxes["IsMandatoryField"] = 0;
+                items.Add(checkboxes);
             }))
             using (var phone = new Device())
             {
