@@ -128,6 +128,8 @@ namespace DralaTec.Tests.Jobs
                 carpark["ParentID"] = "50000000-0000-0000-0000-000000000001";
                 carpark["HierarchyPath"] = "/1/5/";
                 carpark["FullPath"] = "Drala Facilities Estate > Carpark 1";
+                // Pump-01 has no location.
+                seed["MasterData"]["OMEquipment"].AsArray().First(e => (string)e["ObjectName"] == "Pump-01")["LocationID"] = null;
                 // The checklist also asks, optionally, with checkboxes.
                 var items = seed["MasterData"]["OMChecklistItem"].AsArray();
                 var checkboxes = items[0].DeepClone();
@@ -181,8 +183,10 @@ namespace DralaTec.Tests.Jobs
                 Pick(phone, "Priority", "High");
                 phone.Tap("Tap to select an equipment");
                 phone.WaitFor("== HierarchySelectorPage ==");
-                phone.Tap("M&E Systems");
-                phone.Tap("AHU-01");
+                // A search lists the equipment with no location too.
+                phone.TypeInto("search", 1, "-01");
+                phone.WaitFor("M&E Systems > Pump-01");
+                phone.Tap("M&E Systems > AHU-01");
                 phone.WaitFor("Equipment | M&E Systems > AHU-01");
                 Assert.Contains("Location | * | Drala Facilities Estate > North Campus > Block A", phone.Screen);
                 Pick(phone, "SPA |", "Tina Technician");
