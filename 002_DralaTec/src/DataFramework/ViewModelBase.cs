@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using DralaTec.Common;
+using DralaTec.Resources;
+using Newtonsoft.Json;
 using Xamarin.Forms;
 
 namespace DralaTec.DataFramework
@@ -137,6 +141,44 @@ namespace DralaTec.DataFramework
                 {
                     await page.Navigation.PopAsync();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Posts a workflow action and reads the reply. A request that fails (no network, a
+        /// timeout) shows the unknown error, clears busy and gives a null response.
+        /// </summary>
+        protected async Task<(HttpResponseMessage response, string content)> PostWorkflowAction(string url, HttpContent content)
+        {
+            try
+            {
+                var response = await OnlineService.BackgroundServiceClient.PostAsync(url, content);
+                return (response, await response.Content.ReadAsStringAsync());
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await page.DisplayAlert(Errors.Error, Errors.Unknown_Error, DisplayableResources.Ok);
+                    IsBusy = false;
+                });
+                return (null, null);
+            }
+        }
+
+        /// <summary>
+        /// The Message of an error reply's JSON body; an empty or non-JSON body gives the unknown
+        /// error.
+        /// </summary>
+        protected static string ErrorMessage(string responseContent)
+        {
+            try
+            {
+                return JsonConvert.DeserializeAnonymousType(responseContent, new { Message = "" })?.Message ?? Errors.Unknown_Error;
+            }
+            catch (JsonException)
+            {
+                return Errors.Unknown_Error;
             }
         }
 

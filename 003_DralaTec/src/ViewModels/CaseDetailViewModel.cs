@@ -601,23 +601,9 @@ namespace DralaTec.ViewModels
             // posts to api/Case/Save. The whole edited case is sent as the JSON body.
             var URL = AppConfig.WebAPIUrl + "api/Case/" + action;
             var medias = new StringContent(JsonConvert.SerializeObject(Case), System.Text.Encoding.UTF8, "application/json");
-            HttpResponseMessage response;
-            string responseContent;
-            // A request that fails (no network, a timeout) shows the unknown error.
-            try
-            {
-                response = await OnlineService.BackgroundServiceClient.PostAsync(URL, medias);
-                responseContent = await response.Content.ReadAsStringAsync();
-            }
-            catch (Exception)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await page.DisplayAlert(Errors.Error, Errors.Unknown_Error, DisplayableResources.Ok);
-                    IsBusy = false;
-                });
-                return;
-            }
+            // A request that fails (no network, a timeout) has shown the unknown error.
+            var (response, responseContent) = await PostWorkflowAction(URL, medias);
+            if (response == null) return;
 
             if (response.IsSuccessStatusCode)
             {
@@ -663,10 +649,7 @@ namespace DralaTec.ViewModels
                     // For other failures the response body is read as JSON with a Message field,
                     // and that message is shown to the user; an empty or non-JSON body shows the
                     // unknown error.
-                    var errorBody = new { Message = "" };
-                    var error = errorBody;
-                    try { error = JsonConvert.DeserializeAnonymousType(responseContent, errorBody); } catch (JsonException) { error = null; }
-                    await page.DisplayAlert(Errors.Error, error?.Message ?? Errors.Unknown_Error, DisplayableResources.Ok);
+                    await page.DisplayAlert(Errors.Error, ErrorMessage(responseContent), DisplayableResources.Ok);
                     IsBusy = false;
                 });
             }

@@ -485,23 +485,9 @@ namespace DralaTec.ViewModels
             // to WebAPIUrl + "api/Case/Submit".
             string urlPath = AppConfig.WebAPIUrl + "api/Case/" + action;
             var content = new StringContent(JsonConvert.SerializeObject(Case), Encoding.UTF8, "application/json");
-            HttpResponseMessage response;
-            string responseContent;
-            // A request that fails (no network, a timeout) shows the unknown error.
-            try
-            {
-                response = await OnlineService.BackgroundServiceClient.PostAsync(urlPath, content);
-                responseContent = await response.Content.ReadAsStringAsync();
-            }
-            catch (Exception)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await page.DisplayAlert(Errors.Error, Errors.Unknown_Error, DisplayableResources.Ok);
-                    IsBusy = false;
-                });
-                return;
-            }
+            // A request that fails (no network, a timeout) has shown the unknown error.
+            var (response, responseContent) = await PostWorkflowAction(urlPath, content);
+            if (response == null) return;
 
             if (response.IsSuccessStatusCode)
             {
@@ -546,9 +532,7 @@ namespace DralaTec.ViewModels
                 {
                     // Other failures expect an error body with a Message field to show to the
                     // user; an empty or non-JSON body shows the unknown error.
-                    var respObj = new { Message = "" };
-                    try { respObj = JsonConvert.DeserializeAnonymousType(responseContent, respObj); } catch (JsonException) { respObj = null; }
-                    await page.DisplayAlert(Errors.Error, respObj?.Message ?? Errors.Unknown_Error, DisplayableResources.Ok);
+                    await page.DisplayAlert(Errors.Error, ErrorMessage(responseContent), DisplayableResources.Ok);
                     IsBusy = false;
                 });
             }
