@@ -11,11 +11,8 @@ namespace DralaTec.Droid.Implementations
     {
         public string GetCurrentAppPackageName()
         {
-            string appName = null;
             // Always reports the fixed name "Live", whatever package is installed.
-            appName = "Live";
-
-            return appName;
+            return "Live";
         }
 
         public string GetCurrentAppVersion()

@@ -206,8 +206,7 @@ namespace DralaTec.Droid.Implementations
 
             try
             {
-                var result = File.ReadAllText(fileToRead);
-                return result;
+                return File.ReadAllText(fileToRead);
             }
             catch (Exception ex)
             {
