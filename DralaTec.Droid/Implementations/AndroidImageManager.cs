@@ -53,19 +53,19 @@ namespace DralaTec.Droid.Implementations
             var bitmapOptions = new BitmapFactory.Options { InJustDecodeBounds = false };
             bool result = false;
             FileStream fileStream = null;
-            var bitmap = BitmapFactory.DecodeFile(image1Path, bitmapOptions);
-            var bitmap2 = BitmapFactory.DecodeFile(image2Path, bitmapOptions);
+            var image1Bitmap = BitmapFactory.DecodeFile(image1Path, bitmapOptions);
+            var image2Bitmap = BitmapFactory.DecodeFile(image2Path, bitmapOptions);
 
             // The output canvas takes the size of the first image; a larger second image is
             // clipped at the right and bottom edges.
-            var resultBitmap = Bitmap.CreateBitmap(bitmap.Width, bitmap.Height, Bitmap.Config.Argb8888);
+            var resultBitmap = Bitmap.CreateBitmap(image1Bitmap.Width, image1Bitmap.Height, Bitmap.Config.Argb8888);
 
             // creates a canvas that we can draw a bitmap onto
             var canvas = new Canvas(resultBitmap);
             // Draw order matters: the second image goes down first as the background and the first
             // image is painted over it, so opaque pixels of the first hide the second.
-            canvas.DrawBitmap(bitmap2, 0f, 0f, null);
-            canvas.DrawBitmap(bitmap, 0f, 0f, null);
+            canvas.DrawBitmap(image2Bitmap, 0f, 0f, null);
+            canvas.DrawBitmap(image1Bitmap, 0f, 0f, null);
             using (fileStream = new FileStream(image2Path, FileMode.Create))
             {
                 // Quality 100 only affects JPEG; PNG output is lossless and ignores it.
@@ -177,10 +177,10 @@ namespace DralaTec.Droid.Implementations
             BitmapFactory.DecodeFile(imagePath, bitmapOptions);
             FileStream fileStream = null;
             bool result = false;
-            ExifInterface mExif = new ExifInterface(imagePath);
+            ExifInterface exif = new ExifInterface(imagePath);
             // A file without an orientation tag gives null, which converts to 0 and falls through
             // to no rotation.
-            int orientation = Convert.ToInt32(mExif.GetAttribute(ExifInterface.TagOrientation));
+            int orientation = Convert.ToInt32(exif.GetAttribute(ExifInterface.TagOrientation));
             switch (orientation)
             {
                 case Orientation.Rotate90:
@@ -197,8 +197,8 @@ namespace DralaTec.Droid.Implementations
                     break;
             }
             int requiredHeight, requiredWidth;
-            float actualHeight = (float)bitmapOptions.OutHeight;
-            float actualWidth = (float)bitmapOptions.OutWidth; ;
+            float actualHeight = bitmapOptions.OutHeight;
+            float actualWidth = bitmapOptions.OutWidth;
             // Thumbnails pin the short side to 150 and full images pin the long side to 1024,
             // keeping the ratio; e.g. 4000x3000 becomes 200x150 as a thumbnail and 1024x768
             // otherwise.
