@@ -47,14 +47,14 @@ namespace DralaTec.Models
         {
             List<OMCode> types = new List<OMCode>();
 
-            foreach (OMCode omc in TypeOfServices)
+            foreach (OMCode typeOfService in TypeOfServices)
             {
-                if (typeOfWorkID != null && omc.ParentID != typeOfWorkID)
+                if (typeOfWorkID != null && typeOfService.ParentID != typeOfWorkID)
                 {
                     continue;
                 }
 
-                types.Add(omc);
+                types.Add(typeOfService);
             }
             return types;
         }

@@ -78,13 +78,13 @@ namespace DralaTec.Models
                 var setGLSegmentValueIDs = new HashSet<Guid>();
                 foreach (var location in locations)
                 {
-                    foreach (var z in FMSSettingZoneWBSItems)
+                    foreach (var zone in FMSSettingZoneWBSItems)
                     {
                         // Prefix match on the ordinal hierarchy path: a zone path "A/B" covers a
                         // location path "A/B/C". Zones with no location never match.
-                        if (z.Location != null && location.HierarchyPath.StartsWith(z.Location.HierarchyPath, StringComparison.Ordinal))
+                        if (zone.Location != null && location.HierarchyPath.StartsWith(zone.Location.HierarchyPath, StringComparison.Ordinal))
                         {
-                            foreach (var wbs in z.WBSs)
+                            foreach (var wbs in zone.WBSs)
                             {
                                 // WBS rows without a segment value are skipped.
                                 if (wbs.GLSegmentValueID.HasValue)

@@ -64,11 +64,11 @@ namespace DralaTec.Models
         /// </summary>
         public bool HasAccess(string objectType, string accessType)
         {
-            foreach (var r in Positions)
+            foreach (var p in Positions)
             {
-                if (r.Role != null)
+                if (p.Role != null)
                 {
-                    foreach (var rf in r.Role.RoleFunctions)
+                    foreach (var rf in p.Role.RoleFunctions)
                     {
                         if (rf.Function != null && !string.IsNullOrEmpty(rf.Function.ObjectTypeName) && rf.Function.ObjectTypeName.Equals(objectType, StringComparison.OrdinalIgnoreCase))
                         {
