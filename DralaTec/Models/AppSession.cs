@@ -1,4 +1,5 @@
 using DralaTec.Common;
+using DralaTec.Enums;
 using System;
 using System.Threading.Tasks;
 
@@ -56,7 +57,7 @@ namespace DralaTec.Models
                 {
                     // UserType 0 selects the vendor user lookup; every other value loads a staff
                     // user.
-                    if(Userdata.UserType == 0)
+                    if(Userdata.UserType == (int)AdminSystem.UserType.Vendor)
                     {
                         // The async call is blocked on synchronously inside a property getter, so
                         // the first access waits for the network round trip.

@@ -98,7 +98,7 @@ namespace DralaTec.Models
             newCase.IsNew = true;
             // New requests start at the "Start" activity with priority 0.
             newCase.CurrentActivityName = "Start";
-            newCase.Priority = 0;
+            newCase.Priority = CasePriority.Low;
 
             // A new object always has these fields null, so they always become empty strings here,
             // and the text fields are never null.

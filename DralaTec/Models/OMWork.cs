@@ -478,9 +478,9 @@ namespace DralaTec.Models
                 // scheduled end counts as on time.
                 if (ActualEndDateTime <= ScheduledEndDateTime)
                 {
-                    return 1;
+                    return (int)WorkContractorTimeliness.Met;
                 }
-                return 0;
+                return (int)WorkContractorTimeliness.NotMet;
             }
         }
 
