@@ -82,8 +82,8 @@ namespace DralaTec.Common
             {
                 try
                 {
-                    var downloadSucess = await DownloadAllData(progressCallback);
-                    if (!downloadSucess)
+                    var downloadSuccess = await DownloadAllData(progressCallback);
+                    if (!downloadSuccess)
                     {
                         errorCallback.Invoke(Resources.Errors.MasterdataError);
                         return;
@@ -170,8 +170,8 @@ namespace DralaTec.Common
                                 var ty = Type.GetType(string.Format("{0}.{1}", Database.Namespace, item.Key));
                                 DatabaseConnection.DropTable(DatabaseConnection.GetMapping(ty));
                                 DatabaseConnection.CreateTable(ty);
-                                var URI = new Uri(AppConfig.WebAPIUrl + $"api/MasterData/{tableName}");
-                                HttpResponseMessage response = await client.GetAsync(URI);
+                                var uri = new Uri(AppConfig.WebAPIUrl + $"api/MasterData/{tableName}");
+                                HttpResponseMessage response = await client.GetAsync(uri);
                                 string responseString = await response.Content.ReadAsStringAsync();
                                 var list = JsonConvert.DeserializeObject(responseString, ty.MakeArrayType());
                                 DatabaseConnection.InsertAll((IList)list, ty, true);
@@ -226,8 +226,8 @@ namespace DralaTec.Common
                     // deleted on the server stay in the local table.
                     urlString += $"?timestamp={localTimeStamp?.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}";
                 }
-                var URI = new Uri(AppConfig.WebAPIUrl + urlString);
-                HttpResponseMessage response = await client.GetAsync(URI);
+                var uri = new Uri(AppConfig.WebAPIUrl + urlString);
+                HttpResponseMessage response = await client.GetAsync(uri);
                 string responseString = await response.Content.ReadAsStringAsync();
 
                 var list = JsonConvert.DeserializeObject(responseString, ty.MakeArrayType());
@@ -254,25 +254,25 @@ namespace DralaTec.Common
         /// </summary>
         public int InsertOrReplaceAll(IEnumerable objects, Type t, bool runInTransaction = true)
         {
-            var c = 0;
+            var changedRows = 0;
             if (runInTransaction)
             {
                 DatabaseConnection.RunInTransaction(() =>
                 {
-                    foreach (var r in objects)
+                    foreach (var item in objects)
                     {
-                        c += DatabaseConnection.InsertOrReplace(r, t);
+                        changedRows += DatabaseConnection.InsertOrReplace(item, t);
                     }
                 });
             }
             else
             {
-                foreach (var r in objects)
+                foreach (var item in objects)
                 {
-                    c += DatabaseConnection.InsertOrReplace(r, t);
+                    changedRows += DatabaseConnection.InsertOrReplace(item, t);
                 }
             }
-            return c;
+            return changedRows;
         }
 
         private bool SetTimeStamps(Dictionary<string, long> timeStamps)
@@ -309,15 +309,15 @@ namespace DralaTec.Common
                     var ty = Type.GetType(string.Format("{0}.{1}", Database.Namespace, item));
                     DatabaseConnection.DropTable(DatabaseConnection.GetMapping(ty));
                     DatabaseConnection.CreateTable(ty);
-                    var URI = new Uri(AppConfig.WebAPIUrl + $"api/MasterData/{tableName}");
-                    HttpResponseMessage response = await client.GetAsync(URI);
+                    var uri = new Uri(AppConfig.WebAPIUrl + $"api/MasterData/{tableName}");
+                    HttpResponseMessage response = await client.GetAsync(uri);
                     string responseString = await response.Content.ReadAsStringAsync();
 
                     var list = JsonConvert.DeserializeObject(responseString, ty.MakeArrayType());
                     DatabaseConnection.InsertAll((IList)list, ty, true);
 
                     var currDateTimeTicks = DateTime.Now.Ticks;
-                    sb.Append(SetTimeStampFormatFromType(ty, currDateTimeTicks));
+                    sb.Append(FormatTimeStamp(ty, currDateTimeTicks));
                 }
                 DateTime end = DateTime.Now;
                 TimeSpan timeTaken = end.Subtract(start);
@@ -341,7 +341,7 @@ namespace DralaTec.Common
             }
         }
 
-        private string SetTimeStampFormatFromType(Type ty, long datetimeTicks)
+        private string FormatTimeStamp(Type ty, long datetimeTicks)
         {
             return ty.Name + ";" + datetimeTicks.ToString() + ";";
         }
@@ -392,20 +392,20 @@ namespace DralaTec.Common
         {
             TableMapping map = DatabaseConnection.GetMapping(ty);
             var existingCols = DatabaseConnection.GetTableInfo(map.TableName);
-            foreach (var p in map.Columns)
+            foreach (var column in map.Columns)
             {
                 bool found = false;
-                foreach (var c in existingCols)
+                foreach (var existingCol in existingCols)
                 {
-                    found = (string.Compare(p.Name, c.Name, StringComparison.OrdinalIgnoreCase) == 0);
+                    found = (string.Compare(column.Name, existingCol.Name, StringComparison.OrdinalIgnoreCase) == 0);
                     if (found)
                         break;
                 }
                 if (!found)
                 {
-                    var columnTypeInString = p.ColumnType.Namespace;
+                    var columnTypeNamespace = column.ColumnType.Namespace;
                     //Check if it is basic type
-                    if (columnTypeInString.StartsWith("System"))
+                    if (columnTypeNamespace.StartsWith("System"))
                     {
                         return true;
                     }
