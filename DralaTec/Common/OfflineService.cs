@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DralaTec.Enums;
 using DralaTec.Extensions;
 using DralaTec.Models;
 
@@ -240,7 +241,7 @@ namespace DralaTec.Common
         public int GetNonSuccessfulSyncRecordsCount()
         {
             // Any status other than exactly "Successful", null included, counts as pending.
-            return db.Table<SyncRecord>().Count(x => x.Status != "Successful");
+            return db.Table<SyncRecord>().Count(x => x.Status != SyncRecordStatus.Successful);
         }
 
         public void DeleteSyncRecordByID(Guid? objectID)

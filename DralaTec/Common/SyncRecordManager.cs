@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DralaTec.Configs;
+using DralaTec.Enums;
 using System.Net.Http;
 
 namespace DralaTec.Common
@@ -28,7 +29,7 @@ namespace DralaTec.Common
                     MethodName = _methodName,
                     Url = $"{AppConfig.WebAPIUrl}{route}",
                     CreatedDateTime = DateTime.Now,
-                    Status = "Pending",
+                    Status = SyncRecordStatus.Pending,
                     JsonContent = jsonContent
                 };
                 OfflineService.Instance.SaveSyncRecord(syncRecord);
@@ -93,29 +94,29 @@ namespace DralaTec.Common
 
                     if (incomingRecords != null && incomingRecords.Count > 0)
                     {
-                        if (incomingRecords.Find(i => i.Status != "Successful") != null)
+                        if (incomingRecords.Find(i => i.Status != SyncRecordStatus.Successful) != null)
                         {
                             foreach (var incomingRecord in incomingRecords)
                             {
-                                if (incomingRecord.Status != "Successful")
+                                if (incomingRecord.Status != SyncRecordStatus.Successful)
                                 {
                                     var uri = new Uri(incomingRecord.Url);
                                     var postContent = new StringContent(incomingRecord.JsonContent, Encoding.UTF8, "application/json");
                                     // .Result blocks; any exception stops the rest of the batch,
                                     // and the remaining records are retried on the next run.
                                     var syncRecordResult = OnlineService.BackgroundServiceClient.PostAsync(uri, postContent).Result;
-                                    var m = syncRecordResult.Content.ReadAsStringAsync().Result;
+                                    var responseContent = syncRecordResult.Content.ReadAsStringAsync().Result;
                                     if (syncRecordResult.IsSuccessStatusCode)
                                     {
                                         // For cases, the server response carries the assigned case
                                         // number, which replaces the local one.
                                         if (incomingRecord.ObjectTypeName == typeof(OMCase).Name)
                                         {
-                                            var _case = JsonConvert.DeserializeObject<OMCase>(m);
+                                            var _case = JsonConvert.DeserializeObject<OMCase>(responseContent);
                                             incomingRecord.ObjectNumber = _case.ObjectNumber;
                                             PageManager.DisplayGlobalAlert("Success", $"{incomingRecord.ObjectNumber}: {incomingRecord.MethodName}", "OK");
                                         }
-                                        incomingRecord.Status = "Successful";
+                                        incomingRecord.Status = SyncRecordStatus.Successful;
                                         incomingRecord.LastSyncDateTime = DateTime.Now;
                                         SaveRecord(incomingRecord);
                                     }
@@ -125,7 +126,7 @@ namespace DralaTec.Common
                                         // the record counts as not successful and is retried. The
                                         // change is held only in memory. The later records wait
                                         // for it, as they may depend on it.
-                                        incomingRecord.Status = m;
+                                        incomingRecord.Status = responseContent;
                                         incomingRecord.LastSyncDateTime = DateTime.Now;
                                         break;
                                     }
