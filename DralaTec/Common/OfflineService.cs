@@ -127,17 +127,17 @@ namespace DralaTec.Common
 
         public List<OMCode> GetCaseTypes(Guid? includingID)
         {
-            return GetCodeListByTypeAndParent("CaseType", null, includingID);
+            return GetCodeListByTypeAndParent(CodeType.CaseType, null, includingID);
         }
 
         public List<OMCode> GetCaseCategories(Guid? includingID)
         {
-            return GetCodeListByTypeAndParent("CaseCategory", null, includingID);
+            return GetCodeListByTypeAndParent(CodeType.CaseCategory, null, includingID);
         }
 
         public List<OMCode> GetTypeOfWork(Guid? includingID)
         {
-            return GetCodeListByTypeAndParent("TypeOfWork", null, includingID);
+            return GetCodeListByTypeAndParent(CodeType.TypeOfWork, null, includingID);
         }
 
         public List<OMCode> GetAccessibleTypeOfWorks(OMUser user, string objectTypeName, Guid? includingID)
@@ -168,7 +168,7 @@ namespace DralaTec.Common
 
         public List<OMCode> GetTypeOfServiceByTypeOfWork(Guid? typeOfWorkID, Guid? includingID)
         {
-            return GetCodeListByTypeAndParent("TypeOfService", typeOfWorkID, includingID);
+            return GetCodeListByTypeAndParent(CodeType.TypeOfService, typeOfWorkID, includingID);
         }
 
         public List<OMCode> GetAccessibleTypeOfServices(OMUser user, string objectTypeName, Guid? includingID, Guid? typeOfWorkID)
@@ -200,7 +200,7 @@ namespace DralaTec.Common
 
         public List<OMCode> GetTypeOfProblemByTypeOfService(Guid? typeOfServiceID, Guid? includingID)
         {
-            return GetCodeListByTypeAndParent("TypeOfProblem", typeOfServiceID, includingID);
+            return GetCodeListByTypeAndParent(CodeType.TypeOfProblem, typeOfServiceID, includingID);
         }
         public List<OMCode> GetCauseOfProblemByTypeOfProblem(Guid? typeOfProblemID, Guid? includingID)
         {
@@ -442,7 +442,7 @@ namespace DralaTec.Common
 
         public List<HierarchicalObject> GetEquipmentByLevel(Guid? parentID, bool selectLogical, bool selectPhysical, string objectTypeName, Guid? locationID)
         {
-            List<HierarchicalObject> firstRun = new List<HierarchicalObject>();
+            List<HierarchicalObject> results = new List<HierarchicalObject>();
             // Children counts every child row, deleted ones included, so HasChild can be true for
             // a node whose children are all deleted.
             string query =
@@ -451,23 +451,23 @@ namespace DralaTec.Common
             string firstCondition = parentID.HasValue ? "eqp.ParentID = ?" : "eqp.parentID IS NULL";
             string secondCondition = parentID.HasValue && locationID.HasValue ? "eqp.LocationID = ?" : "1=1";
 
-            firstRun = db.Query<HierarchicalObject>(
+            results = db.Query<HierarchicalObject>(
                 string.Format(query, string.Join(",", AppSession.User?.Positions?.Select(x => "'" + (x.ObjectID.HasValue ? x.ObjectID.Value.ToString() : "") + "'") ?? new List<string>()), firstCondition, secondCondition),
                 objectTypeName, parentID, locationID);
 
-            foreach (var item in firstRun)
+            foreach (var item in results)
             {
                 item.HasChild = item.Children.HasValue && item.Children.GetValueOrDefault() > 0;
                 // Physical items are selectable only when selectPhysical is set, and all others
                 // only when selectLogical is set. A null IsPhysical counts as not physical.
-                item.IsSelectable = (item.IsPhysical.GetValueOrDefault() == 1 && selectPhysical) || (!(item.IsPhysical.GetValueOrDefault() == 1) && selectLogical);
+                item.IsSelectable = (item.IsPhysical.GetValueOrDefault() == 1 && selectPhysical) || (item.IsPhysical.GetValueOrDefault() != 1 && selectLogical);
             }
-            return firstRun;
+            return results;
         }
 
         public List<HierarchicalObject> GetEquipmentByKeywordFromCurrentLevel(string keyword, Guid? currentID, string objectTypeName, Guid? locationID)
         {
-            List<HierarchicalObject> firstRun = new List<HierarchicalObject>();
+            List<HierarchicalObject> results = new List<HierarchicalObject>();
 
             // equipment_tree walks the subtree under currentID, or all non-deleted equipment when
             // currentID is null. The result must also fall inside a subtree granted to one of the
@@ -501,14 +501,14 @@ AND t0.FullPath like '%' || ? || '%' " + (locationID.HasValue ? string.Format(" 
 
             foreach (var item in db.Query<OMEquipment>(sql, keyword ?? string.Empty))
             {
-                HierarchicalObject temp = new HierarchicalObject();
-                temp.DisplayName = item.FullPath;
+                HierarchicalObject hierarchicalObject = new HierarchicalObject();
+                hierarchicalObject.DisplayName = item.FullPath;
                 // Equipment with status W or IA is listed but cannot be selected.
-                temp.IsSelectable = (item.IsPhysicalEquipment.GetValueOrDefault() == 1 && !item.StatusCode.In(new string[] { "W", "IA" }));
-                temp.HasChild = false;
-                temp.ObjectID = item.ObjectID;
-                temp.ParentID = item.ParentID;
-                temp.Path = item.FullPath;
+                hierarchicalObject.IsSelectable = (item.IsPhysicalEquipment.GetValueOrDefault() == 1 && !item.StatusCode.In(new string[] { EquipmentStatusCode.WrittenOff, EquipmentStatusCode.Inactive }));
+                hierarchicalObject.HasChild = false;
+                hierarchicalObject.ObjectID = item.ObjectID;
+                hierarchicalObject.ParentID = item.ParentID;
+                hierarchicalObject.Path = item.FullPath;
                 // The location is checked again in memory, so a row whose LocationID differs from
                 // locationID is never returned.
                 if (locationID.HasValue)
@@ -518,9 +518,9 @@ AND t0.FullPath like '%' || ? || '%' " + (locationID.HasValue ? string.Format(" 
                         continue;
                     }
                 }
-                firstRun.Add(temp);
+                results.Add(hierarchicalObject);
             }
-            return firstRun;
+            return results;
         }
 
         /// <summary>
