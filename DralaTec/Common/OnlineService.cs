@@ -620,23 +620,23 @@ namespace DralaTec.Common
                 }
 
                 // Form request object
-                Dictionary<string, string> d = new Dictionary<string, string>();
+                Dictionary<string, string> requestObject = new Dictionary<string, string>();
                 // User is null before login. Json.NET still writes the key with a null value.
-                d.Add("User", AppSession.User?.ObjectName);
-                d.Add("Datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                requestObject.Add("User", AppSession.User?.ObjectName);
+                requestObject.Add("Datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
                 if (additionalProperties != null)
                 {
                     foreach (string key in additionalProperties.Keys)
                     {
                         // If additionalProperties contains "User", "Datetime" or "Error", Add
                         // throws a duplicate key error, and the report is dropped by the catch.
-                        d.Add(key, additionalProperties[key]);
+                        requestObject.Add(key, additionalProperties[key]);
                     }
                 }
-                d.Add("Error", errormessage);
+                requestObject.Add("Error", errormessage);
 
                 // post to webAPI for exception logging
-                var jsonObject = JsonConvert.SerializeObject(d);
+                var jsonObject = JsonConvert.SerializeObject(requestObject);
                 var content = new StringContent(jsonObject, Encoding.UTF8, "application/json");
                 Uri uri = new Uri(AppConfig.WebAPIUrl + string.Format("api/Exception"));
                 await OnlineService.Client.PostAsync(uri, content);

@@ -49,9 +49,9 @@ namespace DralaTec.Common
                 // The status code text and request URL are collected in the dictionary below, but
                 // only the message with the status code reaches the thrown exception.
                 Exception ex = new Exception("Unable to download data. Status Code: " + response.StatusCode);
-                Dictionary<string, string> strings = new Dictionary<string, string>();
-                strings.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
-                strings.Add("url", requestUri);
+                Dictionary<string, string> errorProperties = new Dictionary<string, string>();
+                errorProperties.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
+                errorProperties.Add("url", requestUri);
                 throw ex;
             }
 
@@ -77,9 +77,9 @@ namespace DralaTec.Common
             else
             {
                 Exception ex = new Exception("Unable to download data. Status Code: " + response.StatusCode);
-                Dictionary<string, string> strings = new Dictionary<string, string>();
-                strings.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
-                strings.Add("url", requestUri);
+                Dictionary<string, string> errorProperties = new Dictionary<string, string>();
+                errorProperties.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
+                errorProperties.Add("url", requestUri);
                 throw ex;
             }
 
@@ -124,9 +124,9 @@ namespace DralaTec.Common
             else
             {
                 Exception ex = new Exception("Unable to download data. Status Code: " + response.StatusCode);
-                Dictionary<string, string> strings = new Dictionary<string, string>();
-                strings.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
-                strings.Add("url", requestUri);
+                Dictionary<string, string> errorProperties = new Dictionary<string, string>();
+                errorProperties.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
+                errorProperties.Add("url", requestUri);
                 throw ex;
             }
 
@@ -152,9 +152,9 @@ namespace DralaTec.Common
             else
             {
                 Exception ex = new Exception("Unable to download data. Status Code: " + response.StatusCode);
-                Dictionary<string, string> strings = new Dictionary<string, string>();
-                strings.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
-                strings.Add("url", requestUri);
+                Dictionary<string, string> errorProperties = new Dictionary<string, string>();
+                errorProperties.Add(response.StatusCode.ToString(), response.Content.ReadAsStringAsync().Result);
+                errorProperties.Add("url", requestUri);
                 throw ex;
             }
 
