@@ -18,16 +18,16 @@ namespace DralaTec.DataFramework
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected virtual void OnPropertyChanged([CallerMemberName] string Property = "")
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(Property));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
         /// Returns false and raises nothing when the value is equal, so callers can react only to
         /// real changes.
         /// </summary>
-        protected virtual bool SetProperty<T>(ref T currentValue, T value, [CallerMemberName] string Property = "", Action onChanged = null)
+        protected virtual bool SetProperty<T>(ref T currentValue, T value, [CallerMemberName] string propertyName = "", Action onChanged = null)
         {
             if (EqualityComparer<T>.Default.Equals(currentValue, value))
             {
@@ -42,7 +42,7 @@ namespace DralaTec.DataFramework
                 onChanged();
             }
 
-            OnPropertyChanged(Property);
+            OnPropertyChanged(propertyName);
             return true;
         }
     }
@@ -182,7 +182,7 @@ namespace DralaTec.DataFramework
             }
         }
 
-        public virtual void CheckSessionExpiry(bool? isSessionValid, Page p)
+        public virtual void CheckSessionExpiry(bool? isSessionValid, Page loginPage)
         {
             // A null session state counts as expired.
             if (!isSessionValid.GetValueOrDefault())
@@ -190,7 +190,7 @@ namespace DralaTec.DataFramework
                 Device.BeginInvokeOnMainThread(async () => {
                     await page.DisplayAlert("Session Expired!", "Please log in again.", null, "Ok");
                     await ClearNavigation();
-                    Application.Current.MainPage = p;
+                    Application.Current.MainPage = loginPage;
                     return;
                 });
                 // Runs before the queued alert is shown, since BeginInvokeOnMainThread only queues
