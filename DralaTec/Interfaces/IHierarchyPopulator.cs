@@ -11,6 +11,6 @@ namespace DralaTec.Interfaces
         /// </summary>
         List<HierarchicalObject> PopulateByParentID(Guid? currentID, Guid? additionalParameterID, bool selectLogical, bool selectPhysical, string objectTypeName);
 
-        List<HierarchicalObject> PopulateBySearch(string keywork, Guid? parentID, Guid? additionalParameterID, string objectTypeName, bool selectLogical, bool selectPhysical);
+        List<HierarchicalObject> PopulateBySearch(string keyword, Guid? parentID, Guid? additionalParameterID, string objectTypeName, bool selectLogical, bool selectPhysical);
     }
 }
