@@ -84,9 +84,9 @@ namespace DralaTec.ViewModels
             // Case is a deep copy made by a JSON round trip, so edits on screen never touch the
             // caller's object. OriginalCase keeps the untouched instance that the back command
             // compares against to detect unsaved changes.
-            var bytes = JsonConvert.SerializeObject(_case);
+            var json = JsonConvert.SerializeObject(_case);
             OriginalCase = _case;
-            Case = JsonConvert.DeserializeObject<OMCase>(bytes);
+            Case = JsonConvert.DeserializeObject<OMCase>(json);
             Title = Case.ObjectNumber ?? "New";
             CurrentTab = "Details";
             // The star colours are recomputed whenever Rating changes, so any code that sets
@@ -140,9 +140,9 @@ namespace DralaTec.ViewModels
         public async override void ExecuteBackCommand()
         {
             var close = false;
-            var bytes1 = JsonConvert.SerializeObject(OriginalCase);
-            var bytes2 = JsonConvert.SerializeObject(Case);
-            if (bytes1 != bytes2)
+            var originalJson = JsonConvert.SerializeObject(OriginalCase);
+            var editedJson = JsonConvert.SerializeObject(Case);
+            if (originalJson != editedJson)
             {
                 close = await page.DisplayAlert(DisplayableResources.Confirm_Close, DisplayableResources.Unsaved_Changes_Discarded, DisplayableResources.Yes, DisplayableResources.No);
             }
