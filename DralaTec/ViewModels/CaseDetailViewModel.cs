@@ -389,17 +389,17 @@ namespace DralaTec.ViewModels
                 // The current equipment is wrapped as a hierarchy node so the selector can open at
                 // it. When no equipment is set, a null node opens the selector at its default
                 // position.
-                HierarchicalObject HierarchicalObject = null;
+                HierarchicalObject currentEquipment = null;
                 if (Case.Equipment != null)
                 {
-                    HierarchicalObject = new HierarchicalObject();
-                    HierarchicalObject.DisplayName = Case.Equipment.ObjectName;
-                    HierarchicalObject.Path = Case.Equipment.FullPath;
-                    HierarchicalObject.ObjectID = Case.Equipment.ObjectID;
-                    HierarchicalObject.ParentID = Case.Equipment.ParentID;
-                    HierarchicalObject.IsPhysical = Case.Equipment.IsPhysicalEquipment;
+                    currentEquipment = new HierarchicalObject();
+                    currentEquipment.DisplayName = Case.Equipment.ObjectName;
+                    currentEquipment.Path = Case.Equipment.FullPath;
+                    currentEquipment.ObjectID = Case.Equipment.ObjectID;
+                    currentEquipment.ParentID = Case.Equipment.ParentID;
+                    currentEquipment.IsPhysical = Case.Equipment.IsPhysicalEquipment;
                 }
-                await page.Navigation.PushModalAsync(new HierarchySelectorPage("Equipment", EquipmentHierarchyPopulator.Instance, HierarchicalObject, null, (id) =>
+                await page.Navigation.PushModalAsync(new HierarchySelectorPage("Equipment", EquipmentHierarchyPopulator.Instance, currentEquipment, null, (id) =>
                     {
                         Case.EquipmentID = id;
                         Case.NotifyPropertyChanged("Equipment");
