@@ -599,10 +599,10 @@ namespace DralaTec.ViewModels
 
             // The workflow action name becomes the last part of the API path, for example "Save"
             // posts to api/Case/Save. The whole edited case is sent as the JSON body.
-            var URL = AppConfig.WebAPIUrl + "api/Case/" + action;
-            var medias = new StringContent(JsonConvert.SerializeObject(Case), System.Text.Encoding.UTF8, "application/json");
+            var url = AppConfig.WebAPIUrl + "api/Case/" + action;
+            var content = new StringContent(JsonConvert.SerializeObject(Case), System.Text.Encoding.UTF8, "application/json");
             // A request that fails (no network, a timeout) has shown the unknown error.
-            var (response, responseContent) = await PostWorkflowAction(URL, medias);
+            var (response, responseContent) = await PostWorkflowAction(url, content);
             if (response == null) return;
 
             if (response.IsSuccessStatusCode)
