@@ -107,16 +107,16 @@ namespace DralaTec.ViewModels
             {
                 try
                 {
-                    List<object> _list = new List<object>();
+                    List<object> entries = new List<object>();
                     // The "All" entry is always first and has no count; its state "All" opens the
                     // inbox with the empty filter.
-                    var b = new
+                    var allEntry = new
                     {
                         TranslatedState = "All",
                         State = "All",
                         Count = "",
                     };
-                    _list.Add(b);
+                    entries.Add(allEntry);
 
                     WorkCountDataTable = await OnlineService.Instance.GetWorkCounts();
 
@@ -128,23 +128,23 @@ namespace DralaTec.ViewModels
                     var workCounts = new Dictionary<string, Dictionary<string, int>>();
                     foreach (DataRow row in WorkCountDataTable.Rows)
                     {
-                        var work = row[0]?.ToString();
-                        var state = VendorWorkflowState.ResourceManager.GetString(work);
+                        var stateKey = row[0]?.ToString();
+                        var state = VendorWorkflowState.ResourceManager.GetString(stateKey);
                         var count = int.Parse(row[1]?.ToString());
                         Dictionary<string, int> workWithCount = new Dictionary<string, int>();
-                        workWithCount.Add(work, count);
+                        workWithCount.Add(stateKey, count);
                         // The entry is rebuilt rather than updated because its key, the joined id
                         // list, changes with every row added.
                         if (workCounts.ContainsKey(state))
                         {
-                            var d = workCounts[state];
-                            var countTemp = d.Values.First();
-                            var workTemp = d.Keys.First() + "," + work;
-                            var countTemp1 = countTemp + count;
-                            Dictionary<string, int> tempTemp = new Dictionary<string, int>();
-                            tempTemp.Add(workTemp, countTemp1);
+                            var existing = workCounts[state];
+                            var previousCount = existing.Values.First();
+                            var joinedStateKeys = existing.Keys.First() + "," + stateKey;
+                            var totalCount = previousCount + count;
+                            Dictionary<string, int> merged = new Dictionary<string, int>();
+                            merged.Add(joinedStateKeys, totalCount);
                             workCounts.Remove(state);
-                            workCounts.Add(state, tempTemp);
+                            workCounts.Add(state, merged);
                         }
                         else
                         {
@@ -152,23 +152,23 @@ namespace DralaTec.ViewModels
                         }
                     }
 
-                    foreach (string s in workCounts.Keys)
+                    foreach (string translatedState in workCounts.Keys)
                     {
                         // The localized name is shown, the joined state keys filter the inbox
                         // and the summed count is shown beside it; bindings read these names.
-                        var t = new
+                        var entry = new
                         {
-                            TranslatedState = s,
-                            State = workCounts[s].Keys.First(),
-                            Count = workCounts[s].Values?.First()
+                            TranslatedState = translatedState,
+                            State = workCounts[translatedState].Keys.First(),
+                            Count = workCounts[translatedState].Values?.First()
                         };
-                        _list.Add(t);
+                        entries.Add(entry);
                     }
-                    WorkCounts = _list;
+                    WorkCounts = entries;
                     OnPropertyChanged(nameof(WorkCounts));
                     // Fixed row height times the entry count, so the list shows every state
                     // without scrolling; e.g. 4 entries give 178.
-                    WorkListHeight = (44.5) * (_list.Count);
+                    WorkListHeight = 44.5 * entries.Count;
                     OnPropertyChanged(nameof(WorkListHeight));
                 }
                 catch (Exception e)
