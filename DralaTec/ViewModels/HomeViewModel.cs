@@ -117,10 +117,10 @@ namespace DralaTec.ViewModels
             {
                 try
                 {
-                    var _list = new List<object>();
+                    var entries = new List<object>();
                     // The "All" row always comes first and has an empty value, so the list is
                     // never empty.
-                    _list.Add(new
+                    entries.Add(new
                     {
                         State = "All",
                         Count = ""
@@ -128,21 +128,21 @@ namespace DralaTec.ViewModels
                     WorkCountDataTable = await OnlineService.Instance.GetWorkCounts();
                     // Checked after the call so an expired session sends the user to login.
                     CheckSessionExpiry(OnlineService.Instance.IsAuthorized, new LoginPage());
-                    foreach (DataRow dtRow in WorkCountDataTable.Rows)
+                    foreach (DataRow row in WorkCountDataTable.Rows)
                     {
-                        var deleteMe = new
+                        var entry = new
                         {
-                            State = dtRow[0],
-                            Count = dtRow[1]
+                            State = row[0],
+                            Count = row[1]
                         };
-                        _list.Add(deleteMe);
+                        entries.Add(entry);
                     }
-                    WorkCounts = _list;
+                    WorkCounts = entries;
                     OnPropertyChanged("WorkCounts");
 
                     // Height grows with the row count so the list needs no scrolling, e.g. 1 "All"
                     // row plus 4 states = 5 rows, 5 x 44.5 = 222.5.
-                    WorkListHeight = 44.5 * _list.Count;
+                    WorkListHeight = 44.5 * entries.Count;
                     OnPropertyChanged("WorkListHeight");
                 }
                 catch (Exception e)
@@ -158,24 +158,24 @@ namespace DralaTec.ViewModels
             {
                 try
                 {
-                    var _list = new List<object>();
-                    _list.Add(new
+                    var entries = new List<object>();
+                    entries.Add(new
                     {
                         State = "All",
                         Count = ""
                     });
                     CaseCountDataTable = await OnlineService.Instance.GetCaseCounts();
                     CheckSessionExpiry(OnlineService.Instance.IsAuthorized, new LoginPage());
-                    var cStates = new Dictionary<string, string>();
+                    var caseStates = new Dictionary<string, string>();
 
-                    foreach (DataRow x in CaseCountDataTable.Rows)
+                    foreach (DataRow row in CaseCountDataTable.Rows)
                     {
                         // A state key that appears twice makes Add throw, and the whole case list
                         // is then dropped by the catch.
-                        cStates.Add(x[0].ToString(), x[1].ToString());
+                        caseStates.Add(row[0].ToString(), row[1].ToString());
                     }
                  
-                    _list.AddRange(cStates
+                    entries.AddRange(caseStates
                         .OrderBy(x =>
                         {
                             // Known states are shown in workflow order; unknown keys sort to -1
@@ -201,9 +201,9 @@ namespace DralaTec.ViewModels
                             Count = x.Value
                         }));
 
-                    CaseCounts = _list;
+                    CaseCounts = entries;
                     OnPropertyChanged("CaseCounts");
-                    CaseListHeight = 44.5 * _list.Count;
+                    CaseListHeight = 44.5 * entries.Count;
                     OnPropertyChanged("CaseListHeight");
                 }
                 catch (Exception e)
