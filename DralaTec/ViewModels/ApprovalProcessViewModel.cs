@@ -51,19 +51,19 @@ namespace DralaTec.ViewModels
             // drops every user chosen earlier.
             await page.Navigation.PushModalAsync(new ListSelectorPage("Select Approval Process", AvailableApprovalProcesses, obj =>
                 {
-                    var p = obj as OMApprovalProcess;
-                    SelectedApprovalProcess = p;
+                    var process = obj as OMApprovalProcess;
+                    SelectedApprovalProcess = process;
                     var levels = new List<OMCustomApprovalHierarchyLevel>();
-                    if (p != null && p.ApprovalHierarchyLevels != null)
+                    if (process != null && process.ApprovalHierarchyLevels != null)
                     {
                         var approvalHierarchyLevels = new List<OMApprovalHierarchyLevel>();
                         // SelectAll offers every level of the process; LevelByLevel offers only the
                         // first level, and a process with no levels gives an empty list.
                         if (CustomApprovalUserSelectionMethod == CustomApprovalHierarchyLevelSelectionMethod.SelectAll)
-                            approvalHierarchyLevels.AddRange(p.ApprovalHierarchyLevels);
-                        else if (CustomApprovalUserSelectionMethod == CustomApprovalHierarchyLevelSelectionMethod.LevelByLevel && p.ApprovalHierarchyLevels.Count > 0)
+                            approvalHierarchyLevels.AddRange(process.ApprovalHierarchyLevels);
+                        else if (CustomApprovalUserSelectionMethod == CustomApprovalHierarchyLevelSelectionMethod.LevelByLevel && process.ApprovalHierarchyLevels.Count > 0)
                         {
-                            approvalHierarchyLevels.Add(p.ApprovalHierarchyLevels[0]);
+                            approvalHierarchyLevels.Add(process.ApprovalHierarchyLevels[0]);
                         }
 
                         foreach (var level in approvalHierarchyLevels)
@@ -93,11 +93,11 @@ namespace DralaTec.ViewModels
                 return;
 
             OMCustomApprovalHierarchyLevel customLevel = null;
-            foreach (OMCustomApprovalHierarchyLevel i in CustomApprovalHierarchyLevels)
+            foreach (OMCustomApprovalHierarchyLevel level in CustomApprovalHierarchyLevels)
             {
-                if (i.ObjectID == customLevelID)
+                if (level.ObjectID == customLevelID)
                 {
-                    customLevel = i;
+                    customLevel = level;
                     break;
                 }
             }
