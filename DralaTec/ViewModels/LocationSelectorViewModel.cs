@@ -325,7 +325,7 @@ namespace DralaTec.ViewModels
             // trigger two suggestion lookups.
             if (this.SuggestionVisible) this.PopulateLocationSuggestion();
 
-            await this.NavigateAsync((Guid?)null);
+            await this.NavigateAsync(null);
 
             this.OnPropertyChanged("LocationStack");
             this.OnPropertyChanged("CurrentLevel");
