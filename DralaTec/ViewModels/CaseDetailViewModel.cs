@@ -84,9 +84,9 @@ namespace DralaTec.ViewModels
             // Case is a deep copy made by a JSON round trip, so edits on screen never touch the
             // caller's object. OriginalCase keeps the untouched instance that the back command
             // compares against to detect unsaved changes.
-            var bytes = JsonConvert.SerializeObject(_case);
+            var json = JsonConvert.SerializeObject(_case);
             OriginalCase = _case;
-            Case = JsonConvert.DeserializeObject<OMCase>(bytes);
+            Case = JsonConvert.DeserializeObject<OMCase>(json);
             Title = Case.ObjectNumber ?? "New";
             CurrentTab = "Details";
             // The star colours are recomputed whenever Rating changes, so any code that sets
@@ -140,9 +140,9 @@ namespace DralaTec.ViewModels
         public async override void ExecuteBackCommand()
         {
             var close = false;
-            var bytes1 = JsonConvert.SerializeObject(OriginalCase);
-            var bytes2 = JsonConvert.SerializeObject(Case);
-            if (bytes1 != bytes2)
+            var originalJson = JsonConvert.SerializeObject(OriginalCase);
+            var editedJson = JsonConvert.SerializeObject(Case);
+            if (originalJson != editedJson)
             {
                 close = await page.DisplayAlert(DisplayableResources.Confirm_Close, DisplayableResources.Unsaved_Changes_Discarded, DisplayableResources.Yes, DisplayableResources.No);
             }
@@ -389,17 +389,17 @@ namespace DralaTec.ViewModels
                 // The current equipment is wrapped as a hierarchy node so the selector can open at
                 // it. When no equipment is set, a null node opens the selector at its default
                 // position.
-                HierarchicalObject HierarchicalObject = null;
+                HierarchicalObject currentEquipment = null;
                 if (Case.Equipment != null)
                 {
-                    HierarchicalObject = new HierarchicalObject();
-                    HierarchicalObject.DisplayName = Case.Equipment.ObjectName;
-                    HierarchicalObject.Path = Case.Equipment.FullPath;
-                    HierarchicalObject.ObjectID = Case.Equipment.ObjectID;
-                    HierarchicalObject.ParentID = Case.Equipment.ParentID;
-                    HierarchicalObject.IsPhysical = Case.Equipment.IsPhysicalEquipment;
+                    currentEquipment = new HierarchicalObject();
+                    currentEquipment.DisplayName = Case.Equipment.ObjectName;
+                    currentEquipment.Path = Case.Equipment.FullPath;
+                    currentEquipment.ObjectID = Case.Equipment.ObjectID;
+                    currentEquipment.ParentID = Case.Equipment.ParentID;
+                    currentEquipment.IsPhysical = Case.Equipment.IsPhysicalEquipment;
                 }
-                await page.Navigation.PushModalAsync(new HierarchySelectorPage("Equipment", EquipmentHierarchyPopulator.Instance, HierarchicalObject, null, (id) =>
+                await page.Navigation.PushModalAsync(new HierarchySelectorPage("Equipment", EquipmentHierarchyPopulator.Instance, currentEquipment, null, (id) =>
                     {
                         Case.EquipmentID = id;
                         Case.NotifyPropertyChanged("Equipment");
@@ -599,10 +599,10 @@ namespace DralaTec.ViewModels
 
             // The workflow action name becomes the last part of the API path, for example "Save"
             // posts to api/Case/Save. The whole edited case is sent as the JSON body.
-            var URL = AppConfig.WebAPIUrl + "api/Case/" + action;
-            var medias = new StringContent(JsonConvert.SerializeObject(Case), System.Text.Encoding.UTF8, "application/json");
+            var url = AppConfig.WebAPIUrl + "api/Case/" + action;
+            var content = new StringContent(JsonConvert.SerializeObject(Case), System.Text.Encoding.UTF8, "application/json");
             // A request that fails (no network, a timeout) has shown the unknown error.
-            var (response, responseContent) = await PostWorkflowAction(URL, medias);
+            var (response, responseContent) = await PostWorkflowAction(url, content);
             if (response == null) return;
 
             if (response.IsSuccessStatusCode)
