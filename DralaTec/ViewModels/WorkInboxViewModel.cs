@@ -174,8 +174,7 @@ namespace DralaTec.ViewModels
 		}
 
 		/// <summary>
-		/// Changing tab only loads more for the new state and does not clear orders loaded for the
-		/// previous tab.
+		/// Switching tabs clears the list first, as a new search does.
 		/// </summary>
 		public override void ExecuteSetCurrentTabCommand(string currentTab = null)
 		{
