@@ -10,10 +10,10 @@ namespace DralaTec.Extensions
         /// True when the mapped model has a column the database table lacks, so the caller knows
         /// the table needs migrating.
         /// </summary>
-        public static bool TableRequiresUpdate(this SQLiteConnection conn, Type ty)
+        public static bool TableRequiresUpdate(this SQLiteConnection conn, Type type)
         {
             // Get mapping from model
-            var map = conn.GetMapping(ty);
+            var map = conn.GetMapping(type);
 
             // Get table info from database
             var tableInfo = conn.GetTableInfo(map.TableName);
@@ -47,27 +47,27 @@ namespace DralaTec.Extensions
         /// </summary>
         public static int InsertOrReplaceAll(this SQLiteConnection conn, IEnumerable objects, bool runInTransaction = true)
         {
-            int num = 0;
+            int changedRows = 0;
             if (runInTransaction)
             {
                 // Inside a transaction a failing object rolls back every earlier write in the
                 // batch.
                 conn.RunInTransaction(delegate
                 {
-                    foreach (object obj in objects)
+                    foreach (object item in objects)
                     {
-                        num += conn.InsertOrReplace(obj);
+                        changedRows += conn.InsertOrReplace(item);
                     }
                 });
             }
             else
             {
-                foreach (object obj2 in objects)
+                foreach (object item in objects)
                 {
-                    num += conn.InsertOrReplace(obj2);
+                    changedRows += conn.InsertOrReplace(item);
                 }
             }
-            return num;
+            return changedRows;
         }
     }
 }
