@@ -33,12 +33,11 @@ namespace DralaTec.UIComponents
                     // drives text and separator.
                     if(newValue != null)
                     {
-                        (bindable as IconCaptionEditor).editor.TextColor = (Color)((Color?)newValue);
-                        (bindable as IconCaptionEditor).seperator.Color = (Color)((Color?)newValue);
+                        (bindable as IconCaptionEditor).editor.TextColor = (Color)newValue;
+                        (bindable as IconCaptionEditor).seperator.Color = (Color)newValue;
 
-                        (bindable as IconCaptionEditor).seperator.BackgroundColor = (Color)((Color?)newValue);
+                        (bindable as IconCaptionEditor).seperator.BackgroundColor = (Color)newValue;
                     }
-                    return; 
                 });
         public Color EditorFontColor
         {

@@ -67,10 +67,9 @@ namespace DralaTec.UIComponents
 			{
 				if (newValue != null)
 				{
-					(bindable as IconCaptionPicker).label.TextColor = (Color)((Color?)newValue);
-					(bindable as IconCaptionPicker).seperator.Color = (Color)((Color?)newValue);
+					(bindable as IconCaptionPicker).label.TextColor = (Color)newValue;
+					(bindable as IconCaptionPicker).seperator.Color = (Color)newValue;
 				}
-				return;
 			});
 
 		public Color LabelFontColor

@@ -119,8 +119,6 @@ namespace DralaTec.UIComponents
             {
 
                 ((IconCaptionUIBase) bindable).isMandatory.IsVisible = (bool) newValue;
-
-                ;
             });
 
         public bool IsMandatory
@@ -318,7 +316,6 @@ namespace DralaTec.UIComponents
                     imagegalleryVal._addButton.GestureRecognizers.Clear();
                     imagegalleryVal._addButton.IsVisible = false;
                 }
-                ;
             });
 
         public IList ItemsSource
@@ -344,7 +341,6 @@ namespace DralaTec.UIComponents
             (_bindableProperty, oldValue, newValue) =>
             {
                 ((ImageGallery) _bindableProperty).ItemsSourceChanged(_bindableProperty, oldValue, newValue);
-                ;
             });
 
         /// <summary>
@@ -452,7 +448,6 @@ namespace DralaTec.UIComponents
                     imagegalleryVal._addButton.GestureRecognizers.Clear();
                     imagegalleryVal._addButton.IsVisible = false;
                 }
-                ;
             });
 
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource),
@@ -461,7 +456,6 @@ namespace DralaTec.UIComponents
             (_bindableProperty, oldValue, newValue) =>
             {
                 ((ImageGalleryCustomizable) _bindableProperty).ItemsSourceChanged(_bindableProperty, oldValue, newValue);
-                ;
             });
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace DralaTec.UIComponents
         /// A non-null Command shows the back button and wires it; clearing the value hides it
         /// again.
         /// </summary>
-        public static readonly BindableProperty BackCommandProperty = BindableProperty.Create(nameof(BackCommand), typeof(Command), typeof(NavigationBar), default(Command), BindingMode.TwoWay, null, (bindable, oldValue, newValue) =>
+        public static readonly BindableProperty BackCommandProperty = BindableProperty.Create(nameof(BackCommand), typeof(Command), typeof(NavigationBar), null, BindingMode.TwoWay, null, (bindable, oldValue, newValue) =>
         {
             if (newValue != null && newValue is Command)
             {

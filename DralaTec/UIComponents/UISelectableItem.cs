@@ -21,7 +21,7 @@ namespace DralaTec.UIComponents
             {
                 if (newValue != null)
                 {
-                    (bindable as UISelectableItem).radio.TextColor = (Color)(newValue as Color?);
+                    (bindable as UISelectableItem).radio.TextColor = (Color)newValue;
                 }
             });
 
@@ -30,7 +30,7 @@ namespace DralaTec.UIComponents
                     {
                         if (newValue != null)
                         {
-                            (bindable as UISelectableItem).label.FontSize = (double)(newValue as double?);
+                            (bindable as UISelectableItem).label.FontSize = (double)newValue;
                         }
                     });
 
