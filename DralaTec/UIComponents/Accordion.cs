@@ -17,8 +17,8 @@ namespace DralaTec.UIComponents
         /// </summary>
         public static readonly BindableProperty IsExpandedProperty = BindableProperty.Create(nameof(IsExpanded), typeof(bool), typeof(Accordion), false, BindingMode.TwoWay, null, (bindable, oldValue, newValue) =>
         {
-            var slayout = (Accordion)bindable;
-            slayout.IsExpanded = (bool)newValue;
+            var accordion = (Accordion)bindable;
+            accordion.IsExpanded = (bool)newValue;
         });
 
         public static readonly BindableProperty TitleFontSizeProperty =

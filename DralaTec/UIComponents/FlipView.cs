@@ -63,7 +63,7 @@ namespace DralaTec.UIComponents
                 return;
             }
 
-            if (newValue is bool isFirst && isFirst)
+            if (newValue is bool isFlipped && isFlipped)
             {
                 ((FlipView)bindable).FlipFromNormal();
             }

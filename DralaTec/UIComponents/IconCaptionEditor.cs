@@ -63,7 +63,7 @@ namespace DralaTec.UIComponents
 		/// Copies typing back into Text; setting Text to the same string raises no further change,
 		/// so the two handlers do not loop.
 		/// </summary>
-		private void EntryPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+		private void EditorPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
             if(e.PropertyName == Editor.TextProperty.PropertyName)
             {
@@ -88,7 +88,7 @@ namespace DralaTec.UIComponents
                 PlaceholderColor = EditorFontColor,
             };
 
-			editor.PropertyChanged += EntryPropertyChanged;
+			editor.PropertyChanged += EditorPropertyChanged;
 
 			IsSeperatorVisible = false;
 

@@ -90,24 +90,24 @@ namespace DralaTec.UIComponents
         /// </summary>
         private static void HandleTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            IconCaptionPicker icon = (IconCaptionPicker)bindable;
+            IconCaptionPicker picker = (IconCaptionPicker)bindable;
             if (newValue == null)
             {
-                icon.ShowPlaceholder();
+                picker.ShowPlaceholder();
             }
-            else if (icon.DisplayablePropertyName == null)
+            else if (picker.DisplayablePropertyName == null)
             {
-                icon.ShowText(newValue.ToString());
+                picker.ShowText(newValue.ToString());
             }
             else
             {
                 // Looked up by reflection on the runtime type; if the property is missing the
                 // label keeps its previous text.
-                var prop = newValue.GetType().GetProperty(icon.DisplayablePropertyName);
+                var prop = newValue.GetType().GetProperty(picker.DisplayablePropertyName);
                 if (prop != null)
                 {
                     var value = prop.GetValue(newValue, null);
-                    icon.ShowText(value?.ToString());
+                    picker.ShowText(value?.ToString());
                 }
             }
         }

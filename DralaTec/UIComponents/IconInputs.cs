@@ -200,10 +200,10 @@ namespace DralaTec.UIComponents
             {
                 if (newValue != null)
                 {
-                    var retype = bindable as IconCaptionUIBase;
-                    retype.caption.TextColor = (Color) newValue;
-                    retype.seperator.Color = (Color) newValue;
-                    retype.seperator.BackgroundColor = (Color) newValue;
+                    var field = bindable as IconCaptionUIBase;
+                    field.caption.TextColor = (Color) newValue;
+                    field.seperator.Color = (Color) newValue;
+                    field.seperator.BackgroundColor = (Color) newValue;
                 }
             });
 
@@ -298,23 +298,23 @@ namespace DralaTec.UIComponents
             {
                 if (newValue != null && newValue is Command)
                 {
-                    var imagegalleryVal = bindable as ImageGallery;
+                    var gallery = bindable as ImageGallery;
                     // Clearing first keeps exactly one tap recognizer, so a tap never fires both
                     // an old and a new command.
-                    imagegalleryVal._addButton.GestureRecognizers.Clear();
-                    imagegalleryVal._addButton.GestureRecognizers.Add(new TapGestureRecognizer
+                    gallery._addButton.GestureRecognizers.Clear();
+                    gallery._addButton.GestureRecognizers.Add(new TapGestureRecognizer
                     {
                         Command = newValue as Command
                     });
-                    imagegalleryVal._addButton.IsVisible = true;
+                    gallery._addButton.IsVisible = true;
                 }
                 else
                 {
                     // Binding null, or anything that is not a Command, hides the add button and
                     // removes its tap handler.
-                    var imagegalleryVal = bindable as ImageGallery;
-                    imagegalleryVal._addButton.GestureRecognizers.Clear();
-                    imagegalleryVal._addButton.IsVisible = false;
+                    var gallery = bindable as ImageGallery;
+                    gallery._addButton.GestureRecognizers.Clear();
+                    gallery._addButton.IsVisible = false;
                 }
             });
 
@@ -338,9 +338,9 @@ namespace DralaTec.UIComponents
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource),
             typeof(IList),
             typeof(ImageGallery), null, BindingMode.TwoWay, null,
-            (_bindableProperty, oldValue, newValue) =>
+            (bindable, oldValue, newValue) =>
             {
-                ((ImageGallery) _bindableProperty).ItemsSourceChanged(_bindableProperty, oldValue, newValue);
+                ((ImageGallery) bindable).ItemsSourceChanged(bindable, oldValue, newValue);
             });
 
         /// <summary>
@@ -348,7 +348,7 @@ namespace DralaTec.UIComponents
         /// BindingContext. A null list stops before any template is used. The old list's change
         /// handler is removed.
         /// </summary>
-        private void ItemsSourceChanged(BindableObject bindableProperty, object oldValue, object newValue)
+        private void ItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (oldValue is INotifyCollectionChanged old)
                 old.CollectionChanged -= itemsChanged;
@@ -396,10 +396,10 @@ namespace DralaTec.UIComponents
             typeof(ImageGalleryCustomizable), 60.0, BindingMode.TwoWay,
             null, (bindable, oldValue, newValue) =>
             {
-                var retype = bindable as ImageGalleryCustomizable;
+                var gallery = bindable as ImageGalleryCustomizable;
                 // ImageHeight sets only the add button's minimum height. Item views take their
                 // size from ItemTemplate.
-                retype._addButton.MinimumHeightRequest = (double) newValue;
+                gallery._addButton.MinimumHeightRequest = (double) newValue;
             });
 
         public static readonly BindableProperty IsCaptionVisibleProperty = BindableProperty.Create(
@@ -407,20 +407,20 @@ namespace DralaTec.UIComponents
             BindingMode.TwoWay,
             null, (bindable, oldValue, newValue) =>
             {
-                var retype = bindable as ImageGalleryCustomizable;
+                var gallery = bindable as ImageGalleryCustomizable;
                 // Children[0] is the caption label, because the constructor adds it first.
                 // Changing the add order in the constructor changes which view this toggles.
-                retype.Children[0].IsVisible = (bool)newValue;
+                gallery.Children[0].IsVisible = (bool)newValue;
             });
         public static readonly BindableProperty IsIconVisibleProperty = BindableProperty.Create(
             nameof(IsIconVisible), typeof(bool), typeof(ImageGalleryCustomizable), true,
             BindingMode.TwoWay,
             null, (bindable, oldValue, newValue) =>
             {
-                var retype = bindable as ImageGalleryCustomizable;
+                var gallery = bindable as ImageGalleryCustomizable;
                 // Children[1] is the add button, the second child the constructor adds. This
                 // toggles the same view that AddCommand shows and hides.
-                retype.Children[1].IsVisible = (bool)newValue;
+                gallery.Children[1].IsVisible = (bool)newValue;
             });
 
         /// <summary>
@@ -434,28 +434,28 @@ namespace DralaTec.UIComponents
             {
                 if (newValue != null && newValue is Command)
                 {
-                    var imagegalleryVal = bindable as ImageGalleryCustomizable;
-                    imagegalleryVal._addButton.GestureRecognizers.Clear();
-                    imagegalleryVal._addButton.GestureRecognizers.Add(new TapGestureRecognizer
+                    var gallery = bindable as ImageGalleryCustomizable;
+                    gallery._addButton.GestureRecognizers.Clear();
+                    gallery._addButton.GestureRecognizers.Add(new TapGestureRecognizer
                     {
                         Command = newValue as Command
                     });
-                    imagegalleryVal._addButton.IsVisible = true;
+                    gallery._addButton.IsVisible = true;
                 }
                 else
                 {
-                    var imagegalleryVal = bindable as ImageGalleryCustomizable;
-                    imagegalleryVal._addButton.GestureRecognizers.Clear();
-                    imagegalleryVal._addButton.IsVisible = false;
+                    var gallery = bindable as ImageGalleryCustomizable;
+                    gallery._addButton.GestureRecognizers.Clear();
+                    gallery._addButton.IsVisible = false;
                 }
             });
 
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource),
             typeof(IList),
             typeof(ImageGalleryCustomizable), null, BindingMode.TwoWay, null,
-            (_bindableProperty, oldValue, newValue) =>
+            (bindable, oldValue, newValue) =>
             {
-                ((ImageGalleryCustomizable) _bindableProperty).ItemsSourceChanged(_bindableProperty, oldValue, newValue);
+                ((ImageGalleryCustomizable) bindable).ItemsSourceChanged(bindable, oldValue, newValue);
             });
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace DralaTec.UIComponents
         /// Same build and refresh rules as ImageGallery.ItemsSourceChanged. Each notifying change
         /// rebuilds the strip from the whole list.
         /// </summary>
-        private void ItemsSourceChanged(BindableObject bindableProperty, object oldValue, object newValue)
+        private void ItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (oldValue is INotifyCollectionChanged old)
                 old.CollectionChanged -= itemsChanged;
