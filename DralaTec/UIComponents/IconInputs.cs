@@ -267,7 +267,7 @@ namespace DralaTec.UIComponents
 
             _addButton = new SvgCachedImage
             {
-                Source = "addPhoto.svg",
+                Source = UIConfig.AddButtonSvgPath,
                 HeightRequest = 60,
                 WidthRequest = 60,
                 Margin = new Thickness(10)

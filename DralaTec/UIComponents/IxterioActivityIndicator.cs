@@ -43,7 +43,7 @@ namespace DralaTec.UIComponents
         {
             Logo = new SvgCachedImage()
             {
-                Source = "ixterio_logo.svg",
+                Source = UIConfig.LogoPath,
                 HeightRequest = 100,
                 WidthRequest = 100
             };
