@@ -24,7 +24,7 @@ namespace DralaTec.UIComponents
         public const string FAFileText = "\uf15c";
         public const string FAFloppyO = "\uf0c7";
         public const string FAListOl = "\uf0cb";
-        public const string FAMapMarker0 = "\uf041";
+        public const string FAMapMarker = "\uf041";
         public const string FAMobile = "\uf10b";
         public const string FAPaperclip = "\uf0c6";
         public const string FAQuestion = "\uf128";

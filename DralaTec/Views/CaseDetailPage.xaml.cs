@@ -178,7 +178,7 @@ namespace DralaTec.Views
 
             var locationPicker = new IconCaptionPicker { CaptionText = "Location" };
             locationPicker.SetValue(IconCaptionUIBase.IsMandatoryProperty, true);
-            locationPicker.IconText = FontAwesomeConstants.FAMapMarker0;
+            locationPicker.IconText = FontAwesomeConstants.FAMapMarker;
             locationPicker.Placeholder = "Tap to select a location";
             locationPicker.SetBinding(IconCaptionPicker.ItemSourceProperty, new Binding("Case.Location"));
             locationPicker.DisplayablePropertyName = "FullPath";
