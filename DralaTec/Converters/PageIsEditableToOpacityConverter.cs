@@ -20,10 +20,10 @@ namespace DralaTec.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // A null or non-boolean value throws here.
-            var isEditable = bool.Parse(value != null ? value.ToString() : null);
+            var isEditable = bool.Parse(value?.ToString());
             // The parameter is parsed with the current culture, so "0.5" may fail on comma-decimal
             // locales.
-            var opacity = string.IsNullOrEmpty(parameter != null ? parameter.ToString() : null) ? Fade : double.Parse(parameter != null ? parameter.ToString() : null);
+            var opacity = string.IsNullOrEmpty(parameter?.ToString()) ? Fade : double.Parse(parameter?.ToString());
 
             return isEditable ? Clear : opacity;
         }

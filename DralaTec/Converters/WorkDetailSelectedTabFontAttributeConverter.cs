@@ -18,8 +18,8 @@ namespace DralaTec.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var valueToCompare = value != null ? value.ToString() : null;
-            var parameterToCompare = parameter != null ? parameter.ToString() : null;
+            var valueToCompare = value?.ToString();
+            var parameterToCompare = parameter?.ToString();
 
             // Both sides null count as a match and give bold.
             return (valueToCompare == parameterToCompare) ? Bold : Unbold;

@@ -19,8 +19,8 @@ namespace DralaTec.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var valueToCompare = value != null ? value.ToString() : null;
-            var parameterToCompare = parameter != null ? parameter.ToString() : null;
+            var valueToCompare = value?.ToString();
+            var parameterToCompare = parameter?.ToString();
 
             // Ordinal string compare, so the parameter must match the value's ToString exactly.
             return (valueToCompare == parameterToCompare) ? Selected : Unselected;
