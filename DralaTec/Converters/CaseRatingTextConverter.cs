@@ -16,8 +16,8 @@ namespace DralaTec.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The cast throws for a non-int value such as a long or a string.
-            var caseHelpdeskData = (int?)value;
-            switch (caseHelpdeskData)
+            var rating = (int?)value;
+            switch (rating)
             {
                 case 5: return Resources.Enum.CaseRating_Excellent;
                 case 4: return Resources.Enum.CaseRating_Good;
@@ -30,25 +30,25 @@ namespace DralaTec.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var caseHelpdeskData = (string)value;
+            var ratingText = (string)value;
             // The match ignores case; any unmatched or null text gives null rather than a number.
-            if (Resources.Enum.CaseRating_Excellent.Equals(caseHelpdeskData, StringComparison.OrdinalIgnoreCase))
+            if (Resources.Enum.CaseRating_Excellent.Equals(ratingText, StringComparison.OrdinalIgnoreCase))
             {
                 return 5;
             }
-            else if (Resources.Enum.CaseRating_Good.Equals(caseHelpdeskData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.CaseRating_Good.Equals(ratingText, StringComparison.OrdinalIgnoreCase))
             {
                 return 4;
             }
-            else if (Resources.Enum.CaseRating_Poor.Equals(caseHelpdeskData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.CaseRating_Poor.Equals(ratingText, StringComparison.OrdinalIgnoreCase))
             {
                 return 2;
             }
-            else if ((Resources.Enum.CaseRating_Satisfactory).Equals(caseHelpdeskData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.CaseRating_Satisfactory.Equals(ratingText, StringComparison.OrdinalIgnoreCase))
             {
                 return 3;
             }
-            else if ((Resources.Enum.CaseRating_VeryPoor).Equals(caseHelpdeskData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.CaseRating_VeryPoor.Equals(ratingText, StringComparison.OrdinalIgnoreCase))
             {
                 return 1;
             }

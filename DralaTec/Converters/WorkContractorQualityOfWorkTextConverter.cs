@@ -15,8 +15,8 @@ namespace DralaTec.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var workData = (int?)value;
-            switch (workData)
+            var score = (int?)value;
+            switch (score)
             {
                 case 5: return Resources.Enum.WorkContractorQualityOfWork_Excellent;
                 case 4: return Resources.Enum.WorkContractorQualityOfWork_Good;
@@ -29,25 +29,25 @@ namespace DralaTec.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var workData = (string)value;
+            var scoreText = (string)value;
             // Matching ignores case and checks each label in turn.
-            if (Resources.Enum.WorkContractorQualityOfWork_Excellent.Equals(workData, StringComparison.OrdinalIgnoreCase))
+            if (Resources.Enum.WorkContractorQualityOfWork_Excellent.Equals(scoreText, StringComparison.OrdinalIgnoreCase))
             {
                 return 5;
             }
-            else if (Resources.Enum.WorkContractorQualityOfWork_Good.Equals(workData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.WorkContractorQualityOfWork_Good.Equals(scoreText, StringComparison.OrdinalIgnoreCase))
             {
                 return 4;
             }
-            else if (Resources.Enum.WorkContractorQualityOfWork_Poor.Equals(workData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.WorkContractorQualityOfWork_Poor.Equals(scoreText, StringComparison.OrdinalIgnoreCase))
             {
                 return 2;
             }
-            else if ((Resources.Enum.WorkContractorQualityOfWork_Satisfactory).Equals(workData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.WorkContractorQualityOfWork_Satisfactory.Equals(scoreText, StringComparison.OrdinalIgnoreCase))
             {
                 return 3;
             }
-            else if ((Resources.Enum.WorkContractorQualityOfWork_VeryPoor).Equals(workData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.WorkContractorQualityOfWork_VeryPoor.Equals(scoreText, StringComparison.OrdinalIgnoreCase))
             {
                 return 1;
             }

@@ -15,8 +15,8 @@ namespace DralaTec.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var workData = (int?)value;
-            switch (workData)
+            var timeliness = (int?)value;
+            switch (timeliness)
             {
                 case 1: return Resources.Enum.WorkContractorTimeliness_Met;
                 case 0: return Resources.Enum.WorkContractorTimeliness_NotMet;
@@ -26,13 +26,13 @@ namespace DralaTec.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var workData = (string)value;
+            var timelinessText = (string)value;
             // Matching ignores case; unmatched or null text gives null.
-            if (Resources.Enum.WorkContractorTimeliness_Met.Equals(workData, StringComparison.OrdinalIgnoreCase))
+            if (Resources.Enum.WorkContractorTimeliness_Met.Equals(timelinessText, StringComparison.OrdinalIgnoreCase))
             {
                 return 1;
             }
-            else if (Resources.Enum.WorkContractorTimeliness_NotMet.Equals(workData, StringComparison.OrdinalIgnoreCase))
+            else if (Resources.Enum.WorkContractorTimeliness_NotMet.Equals(timelinessText, StringComparison.OrdinalIgnoreCase))
             {
                 return 0;
             }

@@ -16,8 +16,8 @@ namespace DralaTec.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var workData = (int?)value;
-            switch (workData)
+            var priority = (int?)value;
+            switch (priority)
             {
                 case 0: return DisplayableResources.Priority_Low;
                 case 1: return DisplayableResources.Priority_Medium;
@@ -29,16 +29,16 @@ namespace DralaTec.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Exact, case-sensitive match against the localised labels; anything else gives null.
-            var workData = (string)value;
-            if (workData == DisplayableResources.Priority_Low)
+            var priorityText = (string)value;
+            if (priorityText == DisplayableResources.Priority_Low)
             {
                 return 0;
             }
-            else if (workData == DisplayableResources.Priority_Medium)
+            else if (priorityText == DisplayableResources.Priority_Medium)
             {
                 return 1;
             }
-            else if (workData == DisplayableResources.Priority_High)
+            else if (priorityText == DisplayableResources.Priority_High)
             {
                 return 2;
             }
