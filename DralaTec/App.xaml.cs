@@ -37,7 +37,6 @@ namespace DralaTec
             // Only a stored user triggers an extension call; without one the login page is shown.
             if (AppSession.Userdata != null)
             {
-                var sessionKey = AppSession.Userdata.SessionKey;
                 AppSession.UpdateSessionData();
                 sessionUpdated = OnlineService.Instance.ExtendSession(AppSession.Userdata.SessionKey);
             }
