@@ -106,7 +106,7 @@ namespace DralaTec.Views
         {
             // Application.Current.Resources must hold a "BaseColor" entry whose ToString() is a
             // hex colour string, or construction throws.
-            var blue = Color.FromHex(Application.Current.Resources["BaseColor"].ToString());
+            var baseColor = Color.FromHex(Application.Current.Resources["BaseColor"].ToString());
 
             TaskCheckListItem = _taskChecklistItem;
 
@@ -119,8 +119,8 @@ namespace DralaTec.Views
             // while Checked equals 1. This binding is read-only.
             AllInOrder.SetBinding(UISelectableItem.IsSelectedProperty, new Binding("Checked", BindingMode.OneWay, StringEqualityConverter.Instance, "1"));
             AllInOrder.BindingContext = _taskChecklistItem;
-            var tg1 = new TapGestureRecognizer();
-            tg1.Tapped += (sender, e) =>
+            var allInOrderTap = new TapGestureRecognizer();
+            allInOrderTap.Tapped += (sender, e) =>
             {
                 if (_taskChecklistItem != null)
                 {
@@ -130,7 +130,7 @@ namespace DralaTec.Views
                     NotApplicable.IsSelected = false;
                 }
             };
-            AllInOrder.GestureRecognizers.Add(tg1);
+            AllInOrder.GestureRecognizers.Add(allInOrderTap);
 
             NotApplicable = new UISelectableItem();
             NotApplicable.Text = "Not Applicable";
@@ -138,8 +138,8 @@ namespace DralaTec.Views
             // Selected only while Checked equals 2, mirroring AllInOrder's binding to "1".
             NotApplicable.SetBinding(UISelectableItem.IsSelectedProperty, new Binding("Checked", BindingMode.OneWay, StringEqualityConverter.Instance, "2"));
             NotApplicable.BindingContext = _taskChecklistItem;
-            var tg2 = new TapGestureRecognizer();
-            tg2.Tapped += (sender, e) =>
+            var notApplicableTap = new TapGestureRecognizer();
+            notApplicableTap.Tapped += (sender, e) =>
             {
                 if (_taskChecklistItem != null)
                 {
@@ -147,7 +147,7 @@ namespace DralaTec.Views
                     AllInOrder.IsSelected = false;
                 }
             };
-            NotApplicable.GestureRecognizers.Add(tg2);
+            NotApplicable.GestureRecognizers.Add(notApplicableTap);
 
             HideShow = new Label
             {
@@ -155,11 +155,11 @@ namespace DralaTec.Views
                 FontSize = 20,
                 Margin = new Thickness(20, 0, 20, 0)
             };
-            var tg = new TapGestureRecognizer();
+            var hideShowTap = new TapGestureRecognizer();
             // Each tap flips between expanded and collapsed, and the "-"/"+" text is updated
             // through the IsExpanded setter.
-            tg.Tapped += (sender, e) => IsExpanded = !IsExpanded;
-            HideShow.GestureRecognizers.Add(tg);
+            hideShowTap.Tapped += (sender, e) => IsExpanded = !IsExpanded;
+            HideShow.GestureRecognizers.Add(hideShowTap);
 
             ContentStack = new StackLayout { IsVisible = false };
 
@@ -175,7 +175,7 @@ namespace DralaTec.Views
             ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
             /* The Label title on the row 0; then the HideShow label on the last column */
-            Children.Add(new BoxView { BackgroundColor = blue }, 0, 4, 0, 1);
+            Children.Add(new BoxView { BackgroundColor = baseColor }, 0, 4, 0, 1);
             Children.Add(Title, 0, 1, 0, 1);
             Children.Add(NotApplicable, 1, 2, 0, 1);
             Children.Add(AllInOrder, 2, 3, 0, 1);
