@@ -15,7 +15,7 @@ namespace DralaTec.Views
     public class CheckList : StackLayout
     {
         private int checklistCompletedCount;
-        private int checklistItemCount;
+        private int mandatoryItemCount;
 
         public static readonly BindableProperty TaskCheckListItemsProperty =
             BindableProperty.Create("TaskCheckListItems", typeof(IList<OMTaskChecklistItem>), typeof(CheckList), null,
@@ -79,10 +79,10 @@ namespace DralaTec.Views
             Label CheckListText = new Label() { TextColor = BaseColor, FontSize = 20 };
             // Mandatory means IsMandatoryField == 1 and not a section header. This must match the
             // filter in UpdateChecklistCompletion, or the label can read, say, "4 out of 3".
-            ChecklistItemCount = this.TaskCheckListItems.Where(x => x.ChecklistID == Checklist.ObjectID && x.ChecklistItem.IsMandatoryField == 1 && x.ChecklistItem.ChecklistType != 5).Count();
+            MandatoryItemCount = this.TaskCheckListItems.Where(x => x.ChecklistID == Checklist.ObjectID && x.ChecklistItem.IsMandatoryField == 1 && x.ChecklistItem.ChecklistType != 5).Count();
             // The total is baked into the format string once per render. Only the completed count
-            // is bound, so a change to ChecklistItemCount alone does not refresh the label.
-            CheckListText.SetBinding(Label.TextProperty, new Binding("CheckListCompletedCount", BindingMode.OneWay, null, null, "{0} out of " + this.ChecklistItemCount.ToString() + " mandatory item(s) completed", null));
+            // is bound, so a change to MandatoryItemCount alone does not refresh the label.
+            CheckListText.SetBinding(Label.TextProperty, new Binding("CheckListCompletedCount", BindingMode.OneWay, null, null, "{0} out of " + this.MandatoryItemCount.ToString() + " mandatory item(s) completed", null));
             CheckListText.BindingContext = this;
             Children.Add(CheckListText);
 
@@ -109,10 +109,10 @@ namespace DralaTec.Views
             }
         }
 
-        public int ChecklistItemCount
+        public int MandatoryItemCount
         {
-            get { return checklistItemCount; }
-            set { checklistItemCount = value; }
+            get { return mandatoryItemCount; }
+            set { mandatoryItemCount = value; }
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace DralaTec.Views
         /// </summary>
         private void UpdateChecklistCompletion()
         {
-            var countInt = 0;
+            var completedCount = 0;
             foreach (var checklistItem in this.TaskCheckListItems.Where(x => x.ChecklistID == Checklist.ObjectID))
             {
                 if (checklistItem.ChecklistItem.IsMandatoryField != 1 ||
@@ -137,13 +137,13 @@ namespace DralaTec.Views
                 {
                     continue;
                 }
-                countInt += 1;
+                completedCount += 1;
             }
 
             // The setter drives a bound label, so the assignment is marshalled to the UI thread.
             Device.BeginInvokeOnMainThread(() =>
             {
-                CheckListCompletedCount = countInt;
+                CheckListCompletedCount = completedCount;
             });
         }
 
@@ -227,14 +227,14 @@ namespace DralaTec.Views
                         {
                             foreach (var item in taskChecklistItem.ChecklistItem.ChecklistResponseSet.ChecklistResponses)
                             {
-                                var isSelectedItem = new UISelectableItem();
-                                isSelectedItem.Text = item.ObjectName;
+                                var responseItem = new UISelectableItem();
+                                responseItem.Text = item.ObjectName;
                                 var bindMode = BindingMode.OneWay;
                                 var binding = new Binding("SelectedResponseID", 
                                     bindMode, DralaTec.Converters.StringEqualityConverter.Instance, item.ObjectID);
-                                isSelectedItem.SetBinding(UISelectableItem.IsSelectedProperty, binding);
-                                isSelectedItem.BindingContext = taskChecklistItem;
-                                isSelectedItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
+                                responseItem.SetBinding(UISelectableItem.IsSelectedProperty, binding);
+                                responseItem.BindingContext = taskChecklistItem;
+                                responseItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
                                 {
                                     // Deferred to the main thread. Clearing siblings sets their
                                     // IsSelected in code, which raises no IsSelectedChanged (only
@@ -262,7 +262,7 @@ namespace DralaTec.Views
 	                                    UpdateChecklistCompletion();
                                     });
                                 };
-                                listLayout.Children.Add(isSelectedItem);
+                                listLayout.Children.Add(responseItem);
                             }
                         }
                         checklistItemView.view = listLayout;
@@ -286,12 +286,12 @@ namespace DralaTec.Views
                         {
                             foreach (var item in taskChecklistItem.ChecklistItem.ChecklistResponseSet.ChecklistResponses)
                             {
-                                var isSelectedItem = new UISelectableItem(FontAwesomeConstants.FACheckSquareO,FontAwesomeConstants.FASquareO);
-                                isSelectedItem.Text = item.ObjectName;
+                                var responseItem = new UISelectableItem(FontAwesomeConstants.FACheckSquareO,FontAwesomeConstants.FASquareO);
+                                responseItem.Text = item.ObjectName;
                                 // Every response needs an ObjectID, because .Value throws on
                                 // null.
-                                isSelectedItem.IsSelected = taskChecklistItem.SelectedResponsesIDs.Contains(item.ObjectID.Value);
-                                isSelectedItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
+                                responseItem.IsSelected = taskChecklistItem.SelectedResponsesIDs.Contains(item.ObjectID.Value);
+                                responseItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
                                 {
                                     if (e.Value)
                                     {
@@ -311,7 +311,7 @@ namespace DralaTec.Views
                                     }
                                     UpdateChecklistCompletion();
                                 };
-                                flexLayout.Children.Add(isSelectedItem);
+                                flexLayout.Children.Add(responseItem);
                             }
                         }
 
