@@ -86,7 +86,7 @@ namespace DralaTec.Views
             CheckListText.BindingContext = this;
             Children.Add(CheckListText);
 
-            if (Checklist.IsCollapsible.HasValue && Checklist.IsCollapsible.GetValueOrDefault() == 1)
+            if (Checklist.IsCollapsible == 1)
             {
                 this.RenderChecklistCollapsible();
             }
@@ -229,9 +229,8 @@ namespace DralaTec.Views
                             {
                                 var responseItem = new UISelectableItem();
                                 responseItem.Text = item.ObjectName;
-                                var bindMode = BindingMode.OneWay;
                                 var binding = new Binding("SelectedResponseID", 
-                                    bindMode, DralaTec.Converters.StringEqualityConverter.Instance, item.ObjectID);
+                                    BindingMode.OneWay, DralaTec.Converters.StringEqualityConverter.Instance, item.ObjectID);
                                 responseItem.SetBinding(UISelectableItem.IsSelectedProperty, binding);
                                 responseItem.BindingContext = taskChecklistItem;
                                 responseItem.IsSelectedChanged += (object s, ToggledEventArgs e) =>
