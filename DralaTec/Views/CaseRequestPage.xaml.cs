@@ -22,7 +22,7 @@ namespace DralaTec.Views
         {
             InitializeComponent();
 
-            imageListView.ItemTemplate = new DataTemplate(() =>
+            attachmentGallery.ItemTemplate = new DataTemplate(() =>
             {
                 var image = new ImageCircle.Forms.Plugin.Abstractions.CircleImage()
                 {
