@@ -10,11 +10,11 @@ namespace DralaTec.Views
     public partial class HierarchySelectorPage : UIComponents.BaseContentPage
     {
         HierarchySelectorViewModel heirarchySelectorViewModel;
-        public HierarchySelectorPage(string title, IHierarchyPopulator populator, Models.HierarchicalObject obj, Guid? additionalParameterID, Action<Guid?> callback, string objectTypeName, bool selectLogical, bool selectPhysical)
+        public HierarchySelectorPage(string title, IHierarchyPopulator populator, Models.HierarchicalObject currentObject, Guid? additionalParameterID, Action<Guid?> callback, string objectTypeName, bool selectLogical, bool selectPhysical)
         {
             InitializeComponent();
 
-			BindingContext = heirarchySelectorViewModel = new HierarchySelectorViewModel(this, title, obj, additionalParameterID, populator, callback, objectTypeName, selectLogical, selectPhysical);
+			BindingContext = heirarchySelectorViewModel = new HierarchySelectorViewModel(this, title, currentObject, additionalParameterID, populator, callback, objectTypeName, selectLogical, selectPhysical);
         }
 
         /// <summary>
